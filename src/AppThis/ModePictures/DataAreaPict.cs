@@ -1,0 +1,16 @@
+namespace AppThis.ModePictures;
+
+#if ANDROID
+using AppAndroid = Android.App;
+#endif
+
+using static XUtils.Controls.Layout;
+using System.Xml.Serialization;
+
+
+// data oblasti obrázku, u které zaznamenávám pozici myši
+internal class DataAreaPict
+{
+    public Rect rect;
+    public string TextToSpeak { get; set; }
+}

@@ -1,0 +1,9 @@
+namespace MujDruhyHlas;
+
+public partial class AppShell : Shell
+{
+    public AppShell()
+    {
+        InitializeComponent();
+    }
+}

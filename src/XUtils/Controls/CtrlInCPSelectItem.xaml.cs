@@ -1,0 +1,47 @@
+using System;
+
+using Microsoft.Maui.Controls;
+
+using XUtils.Graphics;
+
+namespace XUtils.Controls;
+
+public partial class CtrlInCPSelectItem : ContentPage
+{
+    DataInOutUni01.DelOnSelect onChangedOld;
+
+    public CtrlInCPSelectItem(DataInOutUni01 dataInOut)
+    {
+        InitializeComponent();
+
+        vcluItems.dataInOut = dataInOut;
+
+        // The caller's handler is restored before it runs, so the wrapper fires once and then pops
+        // this page, which therefore must be shown modally.
+        onChangedOld = dataInOut.OnSelect;
+
+
+        vcluItems.dataInOut.OnSelect = async (data) =>
+        {
+            dataInOut.OnSelect = onChangedOld;
+
+            if (dataInOut.OnSelect != null)
+            {
+                dataInOut.OnSelect(data);
+            }
+
+            // Zavreme aktualni stranku:
+            await Navigation.PopModalAsync();
+        };
+
+    }
+
+
+
+    protected override void OnAppearing()
+    {
+        base.OnAppearing();
+        // Runs on every appearance, not just the first.
+        vcluItems.Init();
+    }
+}

@@ -1,0 +1,61 @@
+using System;
+using Microsoft.Maui.Controls;
+using XUtils.Attributes;
+
+namespace XUtils.Resources
+{
+    class FontSizeUtils
+    {
+        /// <summary>
+        /// Names from Default to Large must match NamedSize members, because SetParams parses them
+        /// by name.
+        /// </summary>
+        public enum EnumTextSize // [None] at first enum item menas not set
+        {
+            None, [Description( Name = "Výchozí", Description = "Vychozí ze systému")]
+            Default, [Description( Name = "Velmi malé", Description = "Velmi malé písmo / text")]
+            Micro, [Description( Name = "Malé", Description = "Malé písmo / text")]
+            Small, [Description( Name = "Střední", Description = "Střední písmo / text")]
+            Medium, [Description( Name = "Velké", Description = "Velké písmo / text")]
+            Large, [Description(Name = "Vlastní", Description = "Vlastní nastavení velikosti")]
+            Custom,
+        }
+
+        public static void SetParams(EnumTextSize fontSizeEnum, Double fontSizeCustum = 0, Double buttonHeightTimes = 2.2f)
+        {
+            if (fontSizeEnum != EnumTextSize.Custom)
+            {
+                // None has no NamedSize counterpart, so Enum.Parse throws for it. Custom skips the
+                // lookup and keeps fontSizeCustum.
+                fontSizeCustum = Device.GetNamedSize((NamedSize)Enum.Parse(typeof(NamedSize), fontSizeEnum.ToString()),
+                                    typeof(Label));
+            }
+            SetParams(fontSizeCustum, buttonHeightTimes);
+        }
+        /// <summary>
+        /// Double.MaxValue means leave that setting unchanged. For example, a fontSize of 14 gives
+        /// V2 = 14.84, V3 = 16.8, and a button height of 14 × 1.06 × 2.2 ≈ 32.65.
+        /// </summary>
+        public static void SetParams(Double fontSize, Double buttonHeightTimes)
+        {
+            try
+            {
+                if (fontSize != Double.MaxValue)
+                {
+                    Application.Current.Resources["StyleResTextSizeV1"] = fontSize;
+                    Application.Current.Resources["StyleResTextSizeV2"] = fontSize * 1.06f;
+                    Application.Current.Resources["StyleResTextSizeV3"] = fontSize * 1.2f;
+                }
+                if (buttonHeightTimes != Double.MaxValue)
+                {
+                    Application.Current.Resources["StyleResButtonHeightV2"] = fontSize * 1.06f * buttonHeightTimes;
+                }
+            }
+            catch { }
+        }
+        public static void SetLabelHeaderPrms(Int32 fontSize)
+        {
+            Application.Current.Resources["StyleResInfoHeaderTextSize"] = fontSize;
+        }
+    }
+}
