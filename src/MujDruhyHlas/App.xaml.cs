@@ -13,6 +13,10 @@ public partial class App : Application
     /// </summary>
     protected override Window CreateWindow(IActivationState? activationState)
     {
-        return new Window(new AppShell());
+        var window = new Window(new AppShell());
+        // The keyboard handlers act only while the app's window is the active one.
+        window.Activated += (s, e) => AppThis.Global.GlobalStatic.AppActive = true;
+        window.Deactivated += (s, e) => AppThis.Global.GlobalStatic.AppActive = false;
+        return window;
     }
 }

@@ -39,7 +39,9 @@ namespace MujDruhyHlas
     {
       if (XUtils.AppUtils.AppDataConsts.AppInitState == XUtils.AppUtils.AppDataConsts.EnAppInitState.First)
       {
+#if ANDROID
         await XUtils.XPlatform.PermissionUtils.RequestPermissions(XUtils.XPlatform.PermissionUtils.EnPermissions.ExtStorage);
+#endif
 
         XUtils.AppUtils.AppDataConsts.AppInitState = XUtils.AppUtils.AppDataConsts.EnAppInitState.Intro;
 
@@ -372,6 +374,7 @@ namespace MujDruhyHlas
       if (idStr == "Intro")
       {
         XUtils.Others.TextToSpeech.Stop();
+        introCancelToken.Cancel();
         gIntro.IsVisible = false;
         XUtils.AppUtils.AppDataConsts.AppInitState = XUtils.AppUtils.AppDataConsts.EnAppInitState.Run;
         await MyAppearing();

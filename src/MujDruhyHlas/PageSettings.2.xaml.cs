@@ -3,7 +3,7 @@ using XUtils.Commun.USBHID;
 using XUtils.Controls;
 using XUtils.Security;
 using System.IO;
-using MujDruhyHlas.Utils;
+using Utils;
 using Microsoft.Maui.Graphics;
 using System;
 using System.Collections.Generic;
@@ -38,7 +38,7 @@ public partial class PageSettings : ContentPage
                                     Path.Combine("mujdruhyhlas", "homeassistant"),
                                     Path.Combine(GlobalStatic.dirAppDataBase, "homeassistant"),
                                     UtilsFilesWork.EnSelectType.Single,
-                                    done: (UtilsFilesWork.EnDoneSelect done, object? obj) =>
+                                    delDone: (UtilsFilesWork.EnDoneSelect done, object? obj) =>
                                     {
                                         if (action == UtilsFilesWork.EnAction.Download)
                                         {
@@ -67,11 +67,11 @@ public partial class PageSettings : ContentPage
             {
                 if (data.ItemSelected is not null)
                 {
-                    if (data.ItemSelected.ItemType == DataShowItemUni01.EnItemType.Item)
+                    if (((DataShowItemUni01)data.ItemSelected).ItemType == DataShowItemUni01.EnItemType.Item)
                     {
-                        extDevSelectedInfo = (USBHIDInfo)data.ItemSelected.Value;
+                        extDevSelectedInfo = (USBHIDInfo)((DataShowItemUni01)data.ItemSelected).Value;
                     }
-                    else if (data.ItemSelected.ItemType == DataShowItemUni01.EnItemType.Cancel)
+                    else if (((DataShowItemUni01)data.ItemSelected).ItemType == DataShowItemUni01.EnItemType.Cancel)
                     {
                         extDevSelectedInfo = null;
                     }

@@ -9,12 +9,8 @@ using XUtils.Controls;
 using XUtils.Others;
 using XUtils.Security;
 using XUtils.Setup;
-using XUtils.Tasks;
-using XUtils.Tasks.AppPage.Preview;
 using static XUtils.Security.SecurityUtils;
-using static XUtils.Services.LightControl;
 using XUtils.XPlatform;
-using XUtils.Tasks.AppPage;
 using static Utils.UtilsFilesWork;
 using Utils;
 using XUtils.Commun.USBHID;
@@ -39,6 +35,7 @@ public partial class PageSettings : ContentPage
    public PageSettings()
       {
       InitializeComponent();
+      lvWebAdr.ItemTemplate = CreateWebAdrTemplate();
       }
 
    protected override async void OnAppearing()
@@ -422,7 +419,7 @@ public partial class PageSettings : ContentPage
            action == EnAction.Download ? GlobalSetup.Data.AppDataUrls.Urls.Where(item => item.Enable).ToArray() : null,
            Path.Combine("mujdruhyhlas", "tasks", "VERX", "write", "kbds"),
            Path.Combine(GlobalStatic.dirAppDataBase, "tasks", "write", "kbds"),
-           action == EnAction.Select ? EnSelectType.One : EnSelectType.Many, null,
+           action == EnAction.Select ? EnSelectType.Single : EnSelectType.Many, null,
            GlobalConsts.defFilesWrtKbds, (done, obj) =>
            {
               // Both Select and Default store the returned file name as the active keyboard. Other

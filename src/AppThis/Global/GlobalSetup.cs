@@ -1,10 +1,10 @@
-using AppThis.Utils;
-using GlobalConsts;
+using Utils;
+using static AppThis.Global.GlobalConsts;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using XUtils.ControlsExt.RichTextBox;
 using XUtils.Others;
-using XUtils.Others.TextToSpeech;
+using static XUtils.Others.TextToSpeech;
 using XUtils.Setup;
 
 namespace AppThis.Global;
@@ -65,6 +65,8 @@ class GlobalSetup
             Data.PictsModeEnable = Preferences.Default.Get(nameof(Data.PictsModeEnable), Data.PictsModeEnable);
             Data.PictsBarFontSize = Preferences.Default.Get(nameof(Data.PictsBarFontSize), Data.PictsBarFontSize);
             Data.PictsListFontSize = Preferences.Default.Get(nameof(Data.PictsListFontSize), Data.PictsListFontSize);
+            Data.PictsListNumbers = Preferences.Default.Get(nameof(Data.PictsListNumbers), Data.PictsListNumbers);
+            Data.PictsItemPictsHeight = Preferences.Default.Get(nameof(Data.PictsItemPictsHeight), Data.PictsItemPictsHeight);
             Data.PictsItemPictMargin = Preferences.Default.Get(nameof(Data.PictsItemPictMargin), Data.PictsItemPictMargin);
             Data.PictsItemBordersWidth = Preferences.Default.Get(nameof(Data.PictsItemBordersWidth), Data.PictsItemBordersWidth);
             Data.PictsRotateRight = Preferences.Default.Get(nameof(Data.PictsRotateRight), Data.PictsRotateRight);
@@ -168,6 +170,7 @@ class GlobalSetup
         Preferences.Default.Set(nameof(Data.PictsBarFontSize), Data.PictsBarFontSize);
         Preferences.Default.Set(nameof(Data.PictsListFontSize), Data.PictsListFontSize);
         Preferences.Default.Set(nameof(Data.PictsListNumbers), Data.PictsListNumbers);
+        Preferences.Default.Set(nameof(Data.PictsItemPictsHeight), Data.PictsItemPictsHeight);
         Preferences.Default.Set(nameof(Data.PictsItemPictMargin), Data.PictsItemPictMargin);
         Preferences.Default.Set(nameof(Data.PictsItemBordersWidth), Data.PictsItemBordersWidth);
         Preferences.Default.Set(nameof(Data.PictsRotateRight), Data.PictsRotateRight);
@@ -254,6 +257,10 @@ class GlobalSetupData : INotifyPropertyChanged
     public int AppHeaderFontSize { get; set; } = 35;
     public EnMode AppModeStartUp { get; set; } = EnMode.Write;
     public SetupUrlsUtils AppDataUrls { get; set; } = new();
+    /// <summary>
+    /// The enabled publishers, as the settings show them.
+    /// </summary>
+    public string AppDataUrlActive => string.Join("\n", AppDataUrls.Urls.Where(item => item.Enable).Select(item => item.Name + " (" + item.Url + ")"));
 
     public bool SentsModeEnable { get; set; } = true;
     public int SentsBarFontSize { get; set; } = 35;
@@ -362,7 +369,7 @@ class GlobalSetupData : INotifyPropertyChanged
         set
         {
             othersHomeAssistEnable = value;
-            OnPropertyChanged("AppHomeAssistEnable");
+            OnPropertyChanged();
         }
     }
 

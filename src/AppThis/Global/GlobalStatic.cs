@@ -5,7 +5,7 @@ using Microsoft.Maui.Storage;
 using SharpHook;
 using MujDruhyHlas;
 using static AppThis.Global.GlobalConsts;
-using static AppThis.Utils.UtilsFilesWork;
+using static Utils.UtilsFilesWork;
 
 namespace AppThis.Global;
 

@@ -62,7 +62,7 @@ namespace AppThis.ModeGestures
         public float scale = 1;
         public float zoom = 1;
 
-        public static IImage? image;
+        public static Microsoft.Maui.Graphics.IImage? image;
         public int posunTempX;  
         public int posunTempY;
         public int posunManualX;

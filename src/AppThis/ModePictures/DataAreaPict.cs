@@ -4,7 +4,6 @@ namespace AppThis.ModePictures;
 using AppAndroid = Android.App;
 #endif
 
-using static XUtils.Controls.Layout;
 using System.Xml.Serialization;
 
 

@@ -2,13 +2,7 @@ using CommunityToolkit.Maui.Views;
 using AppThis.Global;
 using Microsoft.Maui.Layouts;
 using System.Collections.Generic;
-using MujDruhyHlas.Display;
-using MujDruhyHlas.Layouts;
-using MujDruhyHlas.Utils;
-using AppThis.Utils;
-using MujDruhyHlas.Audio;
-using MujDruhyHlas.Controls.Toolkit.Behaviors;
-using AppThis.ModeVideos;
+using Utils;
 
 
 namespace AppThis.ModePictures;
@@ -523,9 +517,9 @@ public partial class ModePictsContent : ContentView
                     case UtilsThemeGroupItem.EnThemeGroupItems.Items:
                         if (viewLast != null)
                         {
-                            if (viewLast is Image) await ModePictsMain.Hit((Image)viewLast);
+                            if (viewLast is Image) await ModePictsMain.Hit((Image)viewLast, null);
                             // When the highlight is on a Border, its content is used as the Image.
-                            if (viewLast is Border) await ModePictsMain.Hit((Image)((Border)viewLast).Content);
+                            if (viewLast is Border) await ModePictsMain.Hit((Image)((Border)viewLast).Content, null);
                         }
                         break;
                 }

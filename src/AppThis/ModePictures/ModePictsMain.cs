@@ -2,6 +2,7 @@ using AppThis.Global;
 using MujDruhyHlas;
 using System.Linq;
 using System.Text.RegularExpressions;
+using Microsoft.Maui.Layouts;
 using Utils;
 using static MujDruhyHlas.MainPage;
 

@@ -122,7 +122,7 @@ public partial class ModeSentsContent : ContentView
         }
         else
         {
-            ShowThemeGroupItems(ModeSentsMain.reload ? Utils.UtilsThemeGroupItem.EnSetAction.Current : Utils.UtilsThemeGroupItem.EnSetAction.Init);
+            ShowThemeGroupItems(ModeSentsMain.reload ? Utils.UtilsThemeGroupItem.EnSetAction.This : Utils.UtilsThemeGroupItem.EnSetAction.TotalFirst);
         }
 
         ModeSentsMain.reload = false;

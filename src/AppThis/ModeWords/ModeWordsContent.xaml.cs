@@ -5,7 +5,7 @@ using AppThis.Global;
 using CommunityToolkit.Maui.Core.Primitives;
 using Microsoft.Maui.Animations;
 using SharpHook;
-using static AppThis.Utils.UtilsThemeGroupItem;
+using static Utils.UtilsThemeGroupItem;
 
 #if ANDROID
 using _Microsoft.Android.Resource.Designer;
@@ -64,7 +64,7 @@ public partial class ModeWordsContent : ContentView
         }
         else
         {
-            ShowThemeGroupItems(ModeWordsMain.reload ? EnSetAction.This : EnSetAction.ReloadShow);
+            ShowThemeGroupItems(ModeWordsMain.reload ? EnSetAction.This : EnSetAction.This);
         }
         ModeWordsMain.reload = false;
     }

@@ -1,4 +1,3 @@
-using CommunityToolkit.Maui.Alerts;
 using MujDruhyHlas;
 using SharpHook;
 using System.Text;

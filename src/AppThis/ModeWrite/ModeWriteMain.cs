@@ -1,4 +1,3 @@
-using AppThis.ModeWrite.Utils;
 using Microsoft.Maui.Controls;
 using System;
 using System.Collections.Generic;

@@ -2,7 +2,6 @@ using System;
 
 using Microsoft.Maui.Controls;
 
-using XUtils.Graphics;
 
 namespace XUtils.Controls;
 

@@ -3,7 +3,6 @@ using System;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
 
-using MainFunc;
 using Microsoft.Maui.Graphics.Text;
 using static System.Array;
 using System.Runtime.CompilerServices;

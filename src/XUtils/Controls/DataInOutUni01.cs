@@ -108,7 +108,7 @@ public class DataInOutUni01
                     StringBuilder sb = new StringBuilder();
 
 
-                    foreach (var field in typeof(XUtils.Graphics.NamedColor).GetRuntimeFields())
+                    foreach (var field in typeof(Microsoft.Maui.Graphics.Colors).GetRuntimeFields())
                     {
                         if(field.IsPublic && field.IsStatic && field.FieldType == typeof(Color))
                         {

@@ -1,7 +1,6 @@
 using System.Diagnostics.CodeAnalysis;
 using Microsoft.Maui.Graphics;
 using XUtils.ControlsExt.RichTextBox;
-using XUtils.HelpersTBffx;
 #if ANDR_PLAT
 using AndroidX.Fragment.App;
 #endif

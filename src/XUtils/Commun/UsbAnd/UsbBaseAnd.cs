@@ -1,7 +1,6 @@
 using Android.App;
 using Android.Content;
 using Android.Hardware.Usb;
-using Java.Util;
 using Microsoft.Maui.ApplicationModel;
 
 namespace XUtils.Commun.UsbAnd;
@@ -23,7 +22,7 @@ internal class UsbBaseAnd {
 
     public static (CommunConsts.EnDone done, string? ErrLine) Init() {
         // Needs a current activity; without one this throws.
-        manager = (UsbManager?)Platform.CurrentActivity!.GetSystemService(Context.UsbService);
+        manager = (UsbManager?)Android.App.Application.Context.GetSystemService(Context.UsbService);
         if (manager == null) return (CommunConsts.EnDone.AppErr, null);
 
         return (CommunConsts.EnDone.Ok, null);
@@ -81,9 +80,9 @@ internal class UsbBaseAnd {
         connected = false;
         // Starts at 0 with a maximum of 1; Connect2 releases it once per permission reply.
         signalDonnectDone = new SemaphoreSlim(0, 1);
-        var permissonIntent = PendingIntent.GetBroadcast(Platform.CurrentActivity, 0, new Intent(ACTION_USB_MY_PERMISSION), 0);
+        var permissonIntent = PendingIntent.GetBroadcast(Android.App.Application.Context, 0, new Intent(ACTION_USB_MY_PERMISSION), 0);
         var filter = new IntentFilter(ACTION_USB_MY_PERMISSION);
-        Platform.CurrentActivity!.RegisterReceiver(receiver, filter);
+        Android.App.Application.Context.RegisterReceiver(receiver, filter);
         manager.RequestPermission(device, permissonIntent);
 
         //tady to počká, takto probuzeno z BroadcastReceiveru, resp. z Connect2

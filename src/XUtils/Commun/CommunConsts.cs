@@ -1,0 +1,6 @@
+namespace XUtils.Commun;
+
+public class CommunConsts
+{
+    public enum EnDone { None, Ok, NotImplemented, OsErr, DevErr, AppErr }
+}
