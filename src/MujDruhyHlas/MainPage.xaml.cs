@@ -50,10 +50,10 @@ namespace MujDruhyHlas
         {
           if (!AppThis.Global.GlobalStatic.AppActive) return;
           if (!AppThis.Global.GlobalStatic.AppActivationState) return;
-          var action = AppThis.ModeWrite.ModeWriteConsts.EnKbdAction.None;
 
           if (AppThis.Global.GlobalSetup.Data.ExtControlType.HasFlag(AppThis.Global.GlobalConsts.EnExtControlType._NormKeys) && AppThis.Global.GlobalStatic.Mode == AppThis.Global.GlobalConsts.EnMode.Write)
           {
+            var action = AppThis.ModeWrite.ModeWriteConsts.EnKbdAction.None;
             switch (b.Data.KeyCode)
             {
               case SharpHook.Native.KeyCode.VcHome: action = AppThis.ModeWrite.ModeWriteConsts.EnKbdAction.CursorHome; break;
@@ -131,6 +131,7 @@ namespace MujDruhyHlas
           }
           if (AppThis.Global.GlobalSetup.Data.ExtControlType.HasFlag(AppThis.Global.GlobalConsts.EnExtControlType._SpecKey) && AppThis.Global.GlobalStatic.Mode == AppThis.Global.GlobalConsts.EnMode.Write)
           {
+            var action = AppThis.ModeWrite.ModeWriteConsts.EnKbdAction.None;
             switch (b.Data.KeyCode)
             {
               case SharpHook.Native.KeyCode.VcF1: action = AppThis.ModeWrite.ModeWriteConsts.EnKbdAction.KeyboardLayoutA; break;

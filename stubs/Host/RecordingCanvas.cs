@@ -37,7 +37,21 @@ class RecordingCanvas : ICanvas
     public void FillRoundedRectangle(float x, float y, float width, float height, float cornerRadius) => FillRectangle(x, y, width, height);
     public void DrawEllipse(float x, float y, float width, float height) { }
     public void FillEllipse(float x, float y, float width, float height) { }
-    public void DrawString(string value, float x, float y, HorizontalAlignment horizontalAlignment) => Lines.Add($"text \"{value}\" {Name(FontColor)} {x:0},{y:0}");
+    (int index, float y, string color, string text) lastText = (-1, 0, "", "");
+
+    /// <summary>Strings painted one after another in the same row and colour show as one text.</summary>
+    public void DrawString(string value, float x, float y, HorizontalAlignment horizontalAlignment)
+    {
+        var color = Name(FontColor) + (shadow ? " shadow" : "");
+        if (lastText.index == Lines.Count - 1 && lastText.y == y && lastText.color == color)
+        {
+            lastText.text += value;
+            Lines[lastText.index] = $"text \"{lastText.text}\" {color} {Lines[lastText.index].Split(' ')[^1]}";
+            return;
+        }
+        Lines.Add($"text \"{value}\" {color} {x:0},{y:0}");
+        lastText = (Lines.Count - 1, y, color, value);
+    }
     public void DrawString(string value, float x, float y, float width, float height, HorizontalAlignment horizontalAlignment, VerticalAlignment verticalAlignment, TextFlow textFlow = TextFlow.ClipBounds, float lineSpacingAdjustment = 0) => DrawString(value, x, y, horizontalAlignment);
     public void DrawText(Microsoft.Maui.Graphics.Text.IAttributedText value, float x, float y, float width, float height) => Lines.Add($"text \"{value.Text}\"");
     public void Rotate(float degrees, float x, float y) { }
@@ -48,7 +62,8 @@ class RecordingCanvas : ICanvas
     public void SaveState() { }
     public bool RestoreState() => true;
     public void ResetState() { }
-    public void SetShadow(SizeF offset, float blur, Color color) { }
+    bool shadow;
+    public void SetShadow(SizeF offset, float blur, Color color) => shadow = color != null;
     public void SetFillPaint(Paint paint, RectF rectangle) { }
     public void DrawImage(Microsoft.Maui.Graphics.IImage image, float x, float y, float width, float height) => Lines.Add($"image {x:0},{y:0} {width:0}x{height:0}");
     public SizeF GetStringSize(string value, IFont font, float fontSize) => new(value.Length * fontSize * 0.6f, fontSize * 1.2f);

@@ -14,9 +14,12 @@ public sealed class AppRun : IDisposable
     public string DataDir => Path.Combine(Dir, "external", "Documents", "Data");
     public string Output { get; private set; } = "";
 
-    public AppRun(string? dir = null)
+    /// <param name="preferences">settings stored before the start, as the app stores them</param>
+    public AppRun(string? dir = null, params (string key, string value)[] preferences)
     {
         Dir = dir ?? Directory.CreateTempSubdirectory("mdh-").FullName;
+        if (preferences.Length > 0)
+            File.WriteAllText(Path.Combine(Dir, "preferences.json"), System.Text.Json.JsonSerializer.Serialize(preferences.ToDictionary(p => p.key, p => p.value)));
         var psi = new ProcessStartInfo("dotnet", $"\"{Path.Combine(AppContext.BaseDirectory, "Host.dll")}\" \"{Dir}\"")
         { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
         process = Process.Start(psi)!;
@@ -31,6 +34,14 @@ public sealed class AppRun : IDisposable
         using var zip = ZipFile.Open(Path.Combine(target, name + ".zip"), ZipArchiveMode.Create);
         foreach (var (file, text) in files)
             using (var w = new StreamWriter(zip.CreateEntry(name + "/" + file).Open())) w.Write(text);
+    }
+
+    /// <summary>Leaves the intro and copies every bundled default pack through the settings.</summary>
+    public static AppRun WithDefaults(params (string key, string value)[] preferences)
+    {
+        var app = new AppRun(null, preferences);
+        foreach (var command in new[] { "tap Intro", "tap Set", "tap Obecné", "tap Výchozí Vše", "answer OK", "back" }) app.Do(command);
+        return app;
     }
 
     string Read()

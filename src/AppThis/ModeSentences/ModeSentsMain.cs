@@ -64,11 +64,6 @@ internal class ModeSentsMain
             {
                 await UtilsExtraPrms.ExtraPrms(dataItem.ExtraAction, dataItem.ExtraPrms);
             }
-
-            if (!string.IsNullOrWhiteSpace(dataItem.ExtraAction) && !GlobalStatic.mainPage!.ExtraActionVideoAudio(dataItem.ExtraAction, dataItem.ExtraPrms, ThemeGroupItem))
-            {
-                await UtilsExtraPrms.ExtraPrms(dataItem.ExtraAction, dataItem.ExtraPrms);
-            }
         }
     }
 

@@ -258,8 +258,9 @@ namespace AppThis.ModeWrite
                 case EnKbdAction.CursorNext:
                     RichTextBoxWork.Action(RichTextBoxWork.EnAction.CursorRight);
                     break;
+                case EnKbdAction.CursorHome:
                 case EnKbdAction.CursorUp:
-                    if (!shiftYes)
+                    if (!shiftYes && key.Action.KeyAction == EnKbdAction.CursorUp)
                     {
                         var cursor = ((RichTextBoxDraw)gvWriteText.Drawable).GetCursorPos();
                         var cursorPos1 = cursor.x;
@@ -282,8 +283,9 @@ namespace AppThis.ModeWrite
                         Global.GlobalStatic.mainPage.ShiftActive = shiftYes;
                     }
                     break;
+                case EnKbdAction.CursorEnd:
                 case EnKbdAction.CursorDown:
-                    if (!shiftYes)
+                    if (!shiftYes && key.Action.KeyAction == EnKbdAction.CursorDown)
                     {
                         var cursor = ((RichTextBoxDraw)gvWriteText.Drawable).GetCursorPos();
                         var cursorPos1 = cursor.x;

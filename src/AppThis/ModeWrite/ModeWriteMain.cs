@@ -38,12 +38,9 @@ namespace AppThis.ModeWrite
             KeyboardGrid kbdGrid = kbdLayouts[data[0]];
             KeyboardGridKey key = kbdGrid.Keys[byte.Parse(data[1])];
             // Layout action names equal the dictionary keys built in LoadKeyboard
-            // ("KeyboardLayoutA".."E"), so ToString serves as the layout name.
-            if (key.Action.KeyAction == ModeWriteConsts.EnKbdAction.KeyboardLayoutA ||
-                key.Action.KeyAction == ModeWriteConsts.EnKbdAction.KeyboardLayoutB ||
-                key.Action.KeyAction == ModeWriteConsts.EnKbdAction.KeyboardLayoutC ||
-                key.Action.KeyAction == ModeWriteConsts.EnKbdAction.KeyboardLayoutD ||
-                key.Action.KeyAction == ModeWriteConsts.EnKbdAction.KeyboardLayoutE)
+            // ("KeyboardLayoutA".."E", and "KeyboardLayoutNext" that ChangedLayoutName resolves), so
+            // ToString serves as the layout name.
+            if ((key.Action.KeyAction & ModeWriteConsts.EnKbdAction.MaskLayout) != 0)
             {
                 ChangedLayoutName(key.Action.KeyAction.ToString());
                 return true;
