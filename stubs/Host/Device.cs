@@ -173,6 +173,8 @@ public class Device
     Element Find(string target)
     {
         var all = VisibleTree(CurrentPage).ToList();
+        // Pictures have no text: "image:N" is the N-th picture shown.
+        if (target.StartsWith("image:")) return all.OfType<Image>().ElementAt(int.Parse(target[6..]) - 1);
         return all.FirstOrDefault(e => TextOf(e)?.Trim() == target)
             ?? all.FirstOrDefault(e => e.ClassId == target)
             ?? all.FirstOrDefault(e => NameOf(e) == target)
@@ -262,10 +264,13 @@ public class Device
         var sb = new StringBuilder();
         var page = CurrentPage;
         sb.AppendLine($"== {page.GetType().Name} {page.Title}");
+        images = VisibleTree(page).OfType<Image>().Select((image, i) => (image, i + 1)).ToDictionary(a => a.image, a => a.Item2);
         Render(page, sb, 0);
         foreach (var a in alerts) sb.AppendLine($"ALERT: {a.text} [{string.Join("|", a.buttons)}]");
         return sb.ToString();
     }
+
+    Dictionary<Image, int> images = new();
 
     void Render(Element e, StringBuilder sb, int depth, string inherited = "")
     {
@@ -279,6 +284,9 @@ public class Device
         {
             case Label l: sb.AppendLine($"{pad}{mark}{id}{TextOf(l)}" + (l.IsEnabled ? "" : " (disabled)")); return;
             case Button b: sb.AppendLine($"{pad}{mark}{id}[{b.Text}]" + (b.IsEnabled ? "" : " (disabled)")); return;
+            case Image:
+                sb.AppendLine($"{pad}{mark}{id}[image:{images[(Image)e]}]");
+                return;
             case Entry en: sb.AppendLine($"{pad}{id}Entry {NameOf(en)}: {en.Text}"); return;
             case Switch sw: sb.AppendLine($"{pad}Switch: {(sw.IsToggled ? "on" : "off")}"); return;
             case Stepper st: sb.AppendLine($"{pad}Stepper: {st.Value}"); return;

@@ -48,11 +48,9 @@ public partial class ModePictsContent : ContentView
         }
         else
         {
-            // After a reload, Prev is passed instead of This. What that does depends on
-            // SetThemeGroupActive.
-            ShowThemeGroupItems(ModePictsMain.reload ? UtilsThemeGroupItem.EnSetAction.Prev : UtilsThemeGroupItem.EnSetAction.This);
+            ShowThemeGroupItems(UtilsThemeGroupItem.EnSetAction.This);
         }
-        // reload is cleared only after both steps that read it have run.
+        // reload is cleared only after ModePictsMain.Init has read it.
         ModePictsMain.reload = false;
     }
     private void NavigationOnTapped(object sender, TappedEventArgs e)
