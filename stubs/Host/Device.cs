@@ -142,7 +142,10 @@ public class Device
     }
 
     #region finding elements
-    static IEnumerable<Element> Children(Element e) => ((IVisualTreeElement)e).GetVisualChildren().OfType<Element>();
+    /// <summary>A list's rows are made from its template, as a platform makes them when shown.</summary>
+    static IEnumerable<Element> Children(Element e) => e is ListView lv
+        ? ((ITemplatedItemsView<Cell>)lv).TemplatedItems.OfType<ViewCell>().Select(cell => cell.View)
+        : ((IVisualTreeElement)e).GetVisualChildren().OfType<Element>();
 
     static bool Visible(Element e) => e is not VisualElement v || v.IsVisible;
 
@@ -187,6 +190,8 @@ public class Device
     void Tap(string target, Point? at)
     {
         var element = Find(target);
+        for (Element? e = element; e != null; e = e.Parent)
+            if (e is VisualElement { IsEnabled: false }) throw new InvalidOperationException("disabled: " + target);
         for (Element? e = element; e != null; e = e.Parent)
         {
             if (e is Button b) { b.SendClicked(); return; }

@@ -131,14 +131,14 @@ public partial class CtrlInCVStepper : ContentView
 												if (ctrl.Values is List<int> || ctrl.Values is List<double>)
 												{
 													for (i = ( ctrl.Values is List<int> ? ((List<int>)ctrl.Values).Count : ((List<double>)ctrl.Values).Count ) - 1; i >= 0; i--)
-														if ((ctrl.Values is List<int> && (int)ctrl.Value == ((List<int>)ctrl.Values)[i]) ||
-															(ctrl.Values is List<double> && (double)ctrl.Value == ((List<double>)ctrl.Values)[i])) break;
+														if ((ctrl.Values is List<int> && (int)ctrl.stepperLocal.Value == ((List<int>)ctrl.Values)[i]) ||
+															(ctrl.Values is List<double> && (double)ctrl.stepperLocal.Value == ((List<double>)ctrl.Values)[i])) break;
 													if (ctrl.stepperLocal.Value != i) ctrl.stepperLocal.Value = i;
 												}
 												break;
 										}
 										ctrl.ShowValue();
-										return false;
+										return ctrl.stepperLocal.Value;
 									});
 
 	public static readonly BindableProperty ValuesProperty =
