@@ -195,6 +195,14 @@ class AndroidDevice : IDeviceInfo, IDeviceDisplay
 
 static class PlatformSetup
 {
+    static bool PngSize(Microsoft.Maui.Graphics.Platform.PlatformImage __instance, ref int width, ref int height)
+    {
+        var b = __instance.Bytes;
+        width = b[16] << 24 | b[17] << 16 | b[18] << 8 | b[19];
+        height = b[20] << 24 | b[21] << 16 | b[22] << 8 | b[23];
+        return false;
+    }
+
 
     public static void Install(string deviceDir, UiThread ui)
     {
@@ -210,6 +218,10 @@ static class PlatformSetup
         var device = new AndroidDevice();
         typeof(DeviceInfo).GetMethod("SetCurrent", BindingFlags.Static | BindingFlags.NonPublic)!.Invoke(null, new object[] { device });
         typeof(DeviceDisplay).GetMethod("SetCurrent", BindingFlags.Static | BindingFlags.NonPublic)!.Invoke(null, new object[] { device });
+        // The platform decodes pictures: on plain net10.0 PlatformImage reads a PNG's size from the
+        // wrong bytes, so the device reads it from the PNG header as a platform decoder does.
+        new HarmonyLib.Harmony("host").Patch(typeof(Microsoft.Maui.Graphics.Platform.PlatformImage).GetMethod("GetPngDimension", BindingFlags.Instance | BindingFlags.NonPublic),
+            prefix: new HarmonyLib.HarmonyMethod(typeof(PlatformSetup).GetMethod(nameof(PngSize), BindingFlags.Static | BindingFlags.NonPublic)));
         typeof(MainThread).GetMethod("SetCustomImplementation", BindingFlags.Static | BindingFlags.NonPublic)!
             .Invoke(null, new object[] { (Func<bool>)(() => ui.IsUiThread), (Action<Action>)ui.Post });
     }

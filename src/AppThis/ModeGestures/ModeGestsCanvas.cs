@@ -23,6 +23,8 @@ namespace AppThis.ModeGestures
         public static void LoadImage(string name)
         {
             image = PlatformImage.FromStream(Utils.UtilsFilesData.TargetReadImageStream(name),ImageFormat.Png);
+            ModeGestsMain.pictureWidth = (int)image.Width;
+            ModeGestsMain.pictureHeight = (int)image.Height;
         }
 
         public void Draw(ICanvas canvas, RectF dirtyRect)
