@@ -58,6 +58,7 @@ internal class HomeAssistantUtils
 
     public static async Task<bool> SendMsg(string prms)
     {
+        if (!Enable) return false;
         if (setup == null) return false;
 
         string? service = null;

@@ -79,6 +79,9 @@ namespace XUtils.XPlatform
         public static void ShowFileExplorerOnDir(String dir)
         {
             if (!Directory.Exists(dir)) { }
+#if WINDOWS
+            else { System.Diagnostics.Process.Start("explorer.exe", dir); }
+#endif
         }
     }
 }
