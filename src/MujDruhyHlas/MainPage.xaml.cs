@@ -635,7 +635,7 @@ namespace MujDruhyHlas
         case "VideoData":
         case "AudioData":
           {
-            if (Utils.UtilsFilesData.TargetOpen(Path.Combine(AppThis.Global.GlobalStatic.dirAppDataBase, "tasks", "sents"), ThemeGroupItem.ThemeValues[ThemeGroupItem.ThemeActive].TargetName, Path.Combine(AppThis.Global.GlobalStatic.dirAppDataBase, "temp")))
+            if (Utils.UtilsFilesData.TargetOpen(Path.Combine(AppThis.Global.GlobalStatic.dirAppDataBase, "tasks", ThemeGroupItem == AppThis.ModePictures.ModePictsMain.ThemeGroupItem ? "picts" : "sents"), ThemeGroupItem.ThemeValues[ThemeGroupItem.ThemeActive].TargetName, Path.Combine(AppThis.Global.GlobalStatic.dirAppDataBase, "temp")))
             {
               var path = Utils.UtilsFiles01.GetPrmByName(extraPrms, "Path");
               AppThis.Global.GlobalStatic.mainPage.HeaderActAudioOrVideoStart(extraAction == "VideoData" ? EnHeaderActionType.Video : EnHeaderActionType.Audio, Utils.UtilsFilesData.TargetReadMediaSource(path), Path.GetFileNameWithoutExtension(path));

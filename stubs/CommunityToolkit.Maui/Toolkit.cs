@@ -1,6 +1,7 @@
 // Stand-in for CommunityToolkit.Maui (not served here): the media player MediaElement, which
 // cannot play here, and TouchBehavior. The player opens its source for real (a file that exists,
-// a URL that answers) and reports it opened and playing until Stop(); it decodes and shows nothing.
+// a URL that answers) and reports it opened and playing until Stop(); it decodes and shows nothing,
+// and prints what it opens, fails to open and stops (MEDIA-OPENED:, MEDIA-FAILED:, MEDIA-STOP).
 using Microsoft.Maui.Controls;
 
 [assembly: XmlnsDefinition("http://schemas.microsoft.com/dotnet/2022/maui/toolkit", "CommunityToolkit.Maui.Views")]
@@ -123,16 +124,22 @@ namespace CommunityToolkit.Maui.Views
             if (source != media) return;
             if (error != null)
             {
+                Console.WriteLine($"MEDIA-FAILED: {media} ({error})");
                 CurrentState = MediaElementState.Failed;
                 MediaFailed?.Invoke(this, new MediaFailedEventArgs(error));
                 return;
             }
             CurrentState = MediaElementState.Playing;
+            Console.WriteLine($"MEDIA-OPENED: {media}");
             MediaOpened?.Invoke(this, EventArgs.Empty);
             PositionChanged?.Invoke(this, new MediaPositionChangedEventArgs(TimeSpan.Zero));
         }
 
-        public void Stop() => CurrentState = MediaElementState.Stopped;
+        public void Stop()
+        {
+            CurrentState = MediaElementState.Stopped;
+            Console.WriteLine("MEDIA-STOP");
+        }
 
         /// <summary>The media has played to its end.</summary>
         public void End()
