@@ -1,6 +1,7 @@
 // Stand-in for Android.Hardware.Usb, the USB host of an Android phone, with a simulated device:
 // SpecialKeyboard is the external "special keyboard" that the host attaches; it sends a 16-byte
-// input report for each key it is told to press and answers each command report it receives.
+// input report for each key it is told to press, answers each command report it receives and
+// prints the command (USB-DEVICE: command N).
 namespace Android.Hardware.Usb
 {
     using System.Collections.Concurrent;
@@ -92,6 +93,7 @@ namespace Android.Hardware.Usb
         internal override void OnOutReport(byte[] report)
         {
             lock (CommandsReceived) CommandsReceived.Add(report[2]);
+            Console.WriteLine("USB-DEVICE: command " + report[2]);
             var answer = new byte[ReportLength];
             answer[0] = ReportId;
             answer[2] = report[2];

@@ -284,7 +284,8 @@ public class Device
         var id = string.IsNullOrEmpty(e.ClassId) ? "" : $"#{e.ClassId} ";
         // "*" marks what the app highlights: a green frame, or the colour of the active mode.
         var mark = e is Border { Stroke: SolidColorBrush { Color: var c } } && c.Equals(Colors.Green)
-            || e is VisualElement { BackgroundColor: Color bg } && (bg.Equals(Color.FromRgb(180, 180, 250)) || bg.Equals(Color.FromRgb(180, 250, 180))) ? "* " : inherited;
+            || e is VisualElement v && (!Brush.IsNullOrEmpty(v.Background) && v.Background is SolidColorBrush brush ? brush.Color : v.BackgroundColor) is Color bg
+               && (bg.Equals(Color.FromRgb(180, 180, 250)) || bg.Equals(Color.FromRgb(180, 250, 180))) ? "* " : inherited;
         switch (e)
         {
             case Label l: sb.AppendLine($"{pad}{mark}{id}{TextOf(l)}" + (l.IsEnabled ? "" : " (disabled)")); return;

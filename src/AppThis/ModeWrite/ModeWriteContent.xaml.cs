@@ -464,13 +464,12 @@ namespace AppThis.ModeWrite
         {
             Border b = null;
             bool firstSetterYes = false;
-            // i is passed as the column and j as the row, while the loops run over rows and
-            // columns.
+            // The loops run over rows (i) and columns (j); the column is passed first.
             for (int i = 0; i < g.RowDefinitions.Count; i++)
             {
                 for (int j = 0; j < g.ColumnDefinitions.Count; j++)
                 {
-                    b = GetKeyFromActiveLayout(g, i, j);
+                    b = GetKeyFromActiveLayout(g, j, i);
                     if (b != null)
                     {
                         b.Stroke = Brush.Black;
@@ -538,6 +537,7 @@ namespace AppThis.ModeWrite
                                         posKeyX -= i;
                                         break;
                                     }
+                                find_item = null;
                             }
                         }
 
@@ -571,7 +571,7 @@ namespace AppThis.ModeWrite
                 case EnExtControl.InHit:
                     if (ModeWriteMain.KeyHit(GetKeyFromActiveLayout(g, posKeyX, posKeyY)))
                     {
-                        Select(g);
+                        Focus(true);
                     }
                     // Returns true only for Home and Esc; every other action returns false.
                     return false;
