@@ -17,6 +17,7 @@ public partial class App : Application
         // The keyboard handlers act only while the app's window is the active one.
         window.Activated += (s, e) => AppThis.Global.GlobalStatic.AppActive = true;
         window.Deactivated += (s, e) => AppThis.Global.GlobalStatic.AppActive = false;
+        window.Destroying += (s, e) => AppThis.Global.GlobalStatic.AppClose();
         return window;
     }
 }

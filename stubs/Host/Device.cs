@@ -76,12 +76,24 @@ public class Device
         switch (cmd)
         {
             case "": case "show": break;
-            case "quit": return false;
+            case "quit": OnUi(() => ((IWindow)window).Destroying()); return false;
             case "wait": Thread.Sleep(int.Parse(arg)); break;
             case "type": MujDruhyHlasHook.Type(arg); break;
             case "key": MujDruhyHlasHook.Press(Enum.Parse<SharpHook.Native.KeyCode>(arg)); break;
             case "usb": Keyboard.PressKey((byte)Enum.Parse<AppThis.Global.GlobalConsts.EnExtControl>(arg)); break;
             case "answer": OnUi(() => Answer(arg)); break;
+            case "swipe":
+                {
+                    var (target, dir) = SplitLast(arg);
+                    OnUi(() =>
+                    {
+                        var view = (View)Find(target);
+                        var swipe = view.GestureRecognizers.OfType<SwipeGestureRecognizer>().First();
+                        ((ISwipeGestureController)swipe).SendSwipe(view, dir == "left" ? -200 : 200, 0);
+                        ((ISwipeGestureController)swipe).DetectSwipe(view, dir == "left" ? SwipeDirection.Left : SwipeDirection.Right);
+                    });
+                    break;
+                }
             case "back": OnUi(() => { var nav = ((Shell)window.Page!).Navigation; _ = nav.ModalStack.Count > 0 ? nav.PopModalAsync() : nav.PopAsync(); }); break;
             case "hold":
                 {

@@ -11,7 +11,7 @@ public class PictsWordsTests
         Assert.Contains("SPEAK: Chci polévku", app.Do("tap image:1 @20,20"));
         Assert.Contains("SPEAK: Chci dezert", app.Do("tap image:1 @80,80"));
         Assert.Contains("SPEAK: Mám hlad", app.Do("tap image:1 @80,20"));
-        app.Do("tap Next");
+        Assert.Contains("#List Obr / Pití [2/4]", app.Do("swipe image:1 left"));
         var screen = app.Do("tap image:3");
         Assert.Contains("SPEAK: Chci džus", screen);
         Assert.Contains("#List Obr / Pocity [3/4]", screen);

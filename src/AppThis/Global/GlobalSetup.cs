@@ -112,6 +112,9 @@ class GlobalSetup
             Data.WriteKeySize = Preferences.Default.Get(nameof(Data.WriteKeySize), Data.WriteKeySize);
             Data.WriteKbdName = Preferences.Default.Get(nameof(Data.WriteKbdName), Data.WriteKbdName);
             Data.WriteAndroidKbdOver = Preferences.Default.Get(nameof(Data.WriteAndroidKbdOver), Data.WriteAndroidKbdOver);
+            Data.WriteTimeSelectWord = Preferences.Default.Get(nameof(Data.WriteTimeSelectWord), Data.WriteTimeSelectWord);
+            Data.WriteTimeSelectSents = Preferences.Default.Get(nameof(Data.WriteTimeSelectSents), Data.WriteTimeSelectSents);
+            Data.WriteTimeSelectToEnd = Preferences.Default.Get(nameof(Data.WriteTimeSelectToEnd), Data.WriteTimeSelectToEnd);
 
             Data.GestsModeEnable = Preferences.Default.Get(nameof(Data.GestsModeEnable), Data.GestsModeEnable);
             Data.DrawModeEnable = Preferences.Default.Get(nameof(Data.DrawModeEnable), Data.DrawModeEnable);
@@ -209,6 +212,9 @@ class GlobalSetup
         Preferences.Default.Set(nameof(Data.WriteKeySize), Data.WriteKeySize);
         Preferences.Default.Set(nameof(Data.WriteKbdName), Data.WriteKbdName);
         Preferences.Default.Set(nameof(Data.WriteAndroidKbdOver), Data.WriteAndroidKbdOver);
+        Preferences.Default.Set(nameof(Data.WriteTimeSelectWord), Data.WriteTimeSelectWord);
+        Preferences.Default.Set(nameof(Data.WriteTimeSelectSents), Data.WriteTimeSelectSents);
+        Preferences.Default.Set(nameof(Data.WriteTimeSelectToEnd), Data.WriteTimeSelectToEnd);
 
         Preferences.Default.Set(nameof(Data.GestsModeEnable), Data.GestsModeEnable);
         Preferences.Default.Set(nameof(Data.DrawModeEnable), Data.DrawModeEnable);
