@@ -64,7 +64,7 @@ public partial class ModeWordsContent : ContentView
         }
         else
         {
-            ShowThemeGroupItems(ModeWordsMain.reload ? EnSetAction.This : EnSetAction.This);
+            ShowThemeGroupItems(EnSetAction.This);
         }
         ModeWordsMain.reload = false;
     }

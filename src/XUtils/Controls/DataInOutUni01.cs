@@ -98,7 +98,7 @@ public class DataInOutUni01
             else if (this.ItemsToSelect.GetType() == typeof(Color))
             {
                 // Only the type of ItemsToSelect matters here. Its value is ignored and every
-                // public static Color of NamedColor is listed. Any exception ends the loop
+                // public static Color of Colors is listed. Any exception ends the loop
                 // silently, keeping the colours added so far.
                 try
                 {
