@@ -31,6 +31,10 @@ public class ExtControlTests
         Assert.Contains("* q |", app.Do("key VcNumPadEnter"));
         Assert.Contains("| * a |", app.Do("key VcNumPad2"));
         Assert.Contains("text \"a\"", app.Do("key VcNumPadEnter"));
+        for (int i = 0; i < 4; i++) app.Do("key VcNumPad2");
+        for (int i = 0; i < 5; i++) app.Do("key VcNumPad6");
+        Assert.Contains("| * ABC", app.Output);
+        Assert.Contains("* Q | W", app.Do("key VcNumPadEnter"));
     }
 
     [Fact]

@@ -537,7 +537,6 @@ namespace AppThis.ModeWrite
                                         posKeyX -= i;
                                         break;
                                     }
-                                find_item = null;
                             }
                         }
 
