@@ -78,8 +78,8 @@ public class Device
             case "": case "show": break;
             case "quit": OnUi(() => ((IWindow)window).Destroying()); return false;
             case "wait": Thread.Sleep(int.Parse(arg)); break;
-            case "type": MujDruhyHlasHook.Type(arg); break;
-            case "key": MujDruhyHlasHook.Press(Enum.Parse<SharpHook.Native.KeyCode>(arg)); break;
+            case "type": AppHook.Type(arg); break;
+            case "key": AppHook.Press(Enum.Parse<SharpHook.Native.KeyCode>(arg)); break;
             case "usb": Keyboard.PressKey((byte)Enum.Parse<AppThis.Global.GlobalConsts.EnExtControl>(arg)); break;
             case "answer": OnUi(() => Answer(arg)); break;
             case "swipe":
@@ -138,7 +138,7 @@ public class Device
         return true;
     }
 
-    static SharpHook.TaskPoolGlobalHook MujDruhyHlasHook => AppThis.Global.GlobalStatic.hook;
+    static SharpHook.TaskPoolGlobalHook AppHook => AppThis.Global.GlobalStatic.hook;
 
     static (string, string) SplitLast(string arg)
     {
