@@ -318,12 +318,12 @@ public class Device
                 }
         }
         // Children that each show as one line (a row of keys, the mode header) share one line.
-        var lines = Children(e).Select(child => { var part = new StringBuilder(); Render(child, part, 0, e is Border ? mark : ""); return part.ToString(); })
+        var lines = Children(e).Select(child => { var part = new StringBuilder(); Render(child, part, depth + 1, e is Border ? mark : ""); return part.ToString(); })
             .Where(part => part != "").ToList();
         if (lines.Count > 3 && lines.All(l => l.Count(ch => ch == '\n') == 1))
             sb.AppendLine(pad + "  " + string.Join(" | ", lines.Select(l => l.Trim())));
         else
-            foreach (var child in Children(e)) Render(child, sb, depth + 1, e is Border ? mark : "");
+            foreach (var part in lines) sb.Append(part);
     }
     #endregion
 

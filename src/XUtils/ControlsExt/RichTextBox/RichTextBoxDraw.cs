@@ -48,7 +48,7 @@ public class RichTextBoxDraw : IDrawable {
 
     //+++ measuring +++
     if (ReDrawType.HasFlag(EnReDrawType.All)) charsWidth.Clear();
-    foreach (var item in items.Where(a => !charsWidth.ContainsKey(a.Text)).Concat(charsNew).ToList())
+    foreach (var item in charsNew.Concat(items).Where(a => !charsWidth.ContainsKey(a.Text)))
       charsWidth[item.Text] = canvas.GetStringSize(item.Text, font, data.WriteTextSize).Width;
     charsNew.Clear();
     vyskaRadku = canvas.GetStringSize("ĚÝjy", font, data.WriteTextSize).Height;
