@@ -271,6 +271,7 @@ namespace MujDruhyHlas
           if (AppThis.Global.GlobalSetup.Data.AppIntroTimeOut && (XUtils.AppUtils.AppDataConsts.AppInitState != XUtils.AppUtils.AppDataConsts.EnAppInitState.Run))
             IntroOnTapped(null, null);
         }
+        return;
       }
       #endregion "XUtils.AppUtils.AppDataConsts.AppInitState = XUtils.AppUtils.AppDataConsts.EnAppInitState.Intro"
       #region XUtils.AppUtils.AppDataConsts.AppInitState = XUtils.AppUtils.AppDataConsts.EnAppInitState.Run
@@ -296,11 +297,10 @@ namespace MujDruhyHlas
         await guiModeWrite.Init();
         await guiModeGests.Init();
 
+        timer.Interval = TimeSpan.FromMilliseconds(AppThis.Global.GlobalSetup.Data.ExtControlVrtNextPeriod * 1000);
         SetMode(AppThis.Global.GlobalStatic.Mode | AppThis.Global.GlobalConsts.EnMode.ReDraw, true);
         await GlobalCommun.ExtDevEnable();
         this.HeaderOnSizeChanged(null, null);
-
-        timer.Interval = TimeSpan.FromMilliseconds(AppThis.Global.GlobalSetup.Data.ExtControlVrtNextPeriod * 1000);
       }
       #endregion "XUtils.AppUtils.AppDataConsts.AppInitState = XUtils.AppUtils.AppDataConsts.EnAppInitState.Run"
     }

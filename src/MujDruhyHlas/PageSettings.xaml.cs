@@ -29,6 +29,7 @@ public partial class PageSettings : ContentPage
       };
 
    bool first = true;
+   static bool setupCleared;
 
    USBHIDInfo extDevSelectedInfo;
 
@@ -102,9 +103,9 @@ public partial class PageSettings : ContentPage
    protected override void OnDisappearing()
       {
       base.OnDisappearing();
-      // Settings are saved whenever the page is left. The Home Assistant switch is applied at the
-      // same time, not while it is toggled.
-      GlobalSetup.Save();
+      // Settings are saved whenever the page is left, unless they were cleared. The Home Assistant
+      // switch is applied at the same time, not while it is toggled.
+      if (!setupCleared) GlobalSetup.Save();
       HomeAssistantUtils.Enable = GlobalSetup.Data.OthersHomeAssistEnable;
       }
 
@@ -299,6 +300,7 @@ public partial class PageSettings : ContentPage
             }
 
          Preferences.Default.Clear();
+         setupCleared = true;
 
          if (activationStore != null)
             {

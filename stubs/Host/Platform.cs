@@ -85,14 +85,17 @@ public class UiThread : SynchronizationContext, IDispatcher, IDispatcherProvider
         public void Start()
         {
             Stop();
-            var period = Interval > TimeSpan.Zero ? Interval : TimeSpan.FromMilliseconds(1);
-            timer = new Timer(_ => ui.Post(() =>
+            Timer? t = null;
+            t = timer = new Timer(_ => ui.Post(() =>
             {
-                if (timer == null) return;
-                if (!IsRepeating) Stop();
+                if (timer != t) return;
+                // Each next tick takes the Interval as it is now, as a platform's dispatcher timer does.
+                if (IsRepeating) t!.Change(Period, Timeout.InfiniteTimeSpan); else Stop();
                 Tick?.Invoke(this, EventArgs.Empty);
-            }), null, period, IsRepeating ? period : Timeout.InfiniteTimeSpan);
+            }), null, Timeout.InfiniteTimeSpan, Timeout.InfiniteTimeSpan);
+            t.Change(Period, Timeout.InfiniteTimeSpan);
         }
+        TimeSpan Period => Interval > TimeSpan.Zero ? Interval : TimeSpan.FromMilliseconds(1);
         public void Stop() { timer?.Dispose(); timer = null; }
     }
 }

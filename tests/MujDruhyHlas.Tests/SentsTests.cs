@@ -39,19 +39,21 @@ public class SentsTests
     }
 
     [Fact]
-    public void BrokenPack_Alerted_OtherPackStillLoads_NoPackShowsHint()
+    public void BrokenPack_AlertedOnce_OtherPackStillLoads_NoPackShowsHintOnce()
     {
         var dir = Directory.CreateTempSubdirectory("mdh-").FullName;
         using (var empty = new AppRun(dir))
         {
             empty.Do("tap Intro");
-            Assert.Contains("Nejsou dostupné žádné 'Věty'!", empty.Do("tap Věty"));
+            empty.Do("tap Věty");
+            Assert.Single(empty.Do("tap Věty").Split('\n'), line => line.Contains("Nejsou dostupné žádné 'Věty'!"));
         }
         AppRun.Pack(dir, "sents", "Rozbite", ("Skupina.txt", "#GROUP A\nAhoj\n"));
         AppRun.Pack(dir, "sents", "Dobre", ("Main.txt", "#THEME Moje;M\n#FILE S.txt\n"), ("S.txt", "#GROUP Jedna;J\nAhoj[ForeColor=Red];Ahoj všichni\n"));
         using var app = new AppRun(dir);
         app.Do("tap Intro");
-        Assert.Contains("ALERT: !!! Načítání dat !!! / Chyba při načítání dat / souboru vět: 'Rozbite.zip'", app.Do("tap Věty"));
+        Assert.Single(app.Do("wait 2500").Split('\n'), line => line.StartsWith("ALERT: !!! Načítání dat !!! / Chyba při načítání dat / souboru vět: 'Rozbite.zip'"));
+        app.Do("tap Věty");
         Assert.Contains("#List M / J", app.Do("answer OK"));
         Assert.Contains("SPEAK: Ahoj všichni", app.Do("tap Ahoj"));
     }

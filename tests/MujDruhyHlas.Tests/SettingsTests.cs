@@ -32,17 +32,31 @@ public class SettingsTests
     }
 
     [Fact]
-    public void ClearSettings_KeepsActivation_ClearData_DeletesTasks()
+    public void ClearSettings_NotWrittenBackOnLeaving_DefaultsAtNextStart_ActivationKept()
     {
-        using var app = AppRun.WithDefaults(("Activation", "ULOZENO"), ("SentsModeEnable", "False"));
+        string dir;
+        using (var app = AppRun.WithDefaults(("Activation", "ULOZENO"), ("SentsModeEnable", "False")))
+        {
+            dir = app.Dir;
+            app.Do("tap Set");
+            app.Do("tap Obecné");
+            app.Do("tap Vymazat nastavení");
+            app.Do("answer Ano");
+            app.Do("answer Ano");
+            app.Do("back");
+            Assert.DoesNotContain("SentsModeEnable", Prefs(app));
+        }
+        using var again = new AppRun(dir);
+        Assert.Contains("#Sents Věty", again.Do("tap Intro"));
+        Assert.Contains("\"Activation\": \"ULOZENO\"", Prefs(again));
+    }
+
+    [Fact]
+    public void ClearData_DeletesTasks_ForgetsTheKeyboard()
+    {
+        using var app = AppRun.WithDefaults();
         app.Do("tap Set");
         app.Do("tap Obecné");
-        app.Do("tap Vymazat nastavení");
-        app.Do("answer Ano");
-        app.Do("answer Ano");
-        Assert.Contains("\"Activation\": \"ULOZENO\"", Prefs(app));
-        Assert.DoesNotContain("SentsModeEnable", Prefs(app));
-        Assert.True(Directory.Exists(Path.Combine(app.DataDir, "tasks", "sents")));
         app.Do("tap Vymazat data");
         app.Do("answer Ano");
         Assert.False(Directory.Exists(Path.Combine(app.DataDir, "tasks")));

@@ -262,7 +262,7 @@ public partial class ModeSentsContent : ContentView
     {
         if (!ModeSentsMain.ThemeGroupItem.IsData)
         {
-            // This adds the warning without clearing first, so repeated calls stack copies of it.
+            gSentsData.Children.Clear();
             gSentsData.Children.Add(new Label() { Text = "" +
                 "Nejsou dostupné žádné 'Věty'!\n" +
                 "Přejdete do nastavení:\n" +

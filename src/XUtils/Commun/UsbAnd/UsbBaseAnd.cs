@@ -21,7 +21,6 @@ internal class UsbBaseAnd {
 
 
     public static (CommunConsts.EnDone done, string? ErrLine) Init() {
-        // Needs a current activity; without one this throws.
         manager = (UsbManager?)Android.App.Application.Context.GetSystemService(Context.UsbService);
         if (manager == null) return (CommunConsts.EnDone.AppErr, null);
 
