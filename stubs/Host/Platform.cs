@@ -85,15 +85,13 @@ public class UiThread : SynchronizationContext, IDispatcher, IDispatcherProvider
         public void Start()
         {
             Stop();
-            Timer? t = null;
-            t = timer = new Timer(_ => ui.Post(() =>
+            timer = new Timer(_ => ui.Post(() =>
             {
-                if (timer != t) return;
+                if (timer == null) return;
                 // Each next tick takes the Interval as it is now, as a platform's dispatcher timer does.
-                if (IsRepeating) t!.Change(Period, Timeout.InfiniteTimeSpan); else Stop();
+                if (IsRepeating) timer.Change(Period, Timeout.InfiniteTimeSpan); else Stop();
                 Tick?.Invoke(this, EventArgs.Empty);
-            }), null, Timeout.InfiniteTimeSpan, Timeout.InfiniteTimeSpan);
-            t.Change(Period, Timeout.InfiniteTimeSpan);
+            }), null, Period, Timeout.InfiniteTimeSpan);
         }
         TimeSpan Period => Interval > TimeSpan.Zero ? Interval : TimeSpan.FromMilliseconds(1);
         public void Stop() { timer?.Dispose(); timer = null; }
