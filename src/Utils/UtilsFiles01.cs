@@ -39,7 +39,7 @@ internal class UtilsFiles01
         int semikoloni = str.IndexOf(" ", start + 1);
         int konec = str.IndexOf("]", start + 1);
 
-        if (semikoloni == -1 || konec == -1) return null;
+        if (semikoloni == -1 || konec == -1 || semikoloni > konec) return null;
 
         return str.Substring(semikoloni + 1, konec - semikoloni - 1);
     }

@@ -143,11 +143,11 @@ internal class UtilsFilesData
 
             using (MemoryStream memoryStream = new())
             {
-                entry.Open().CopyTo(memoryStream);
+                using (Stream stream = entry.Open()) stream.CopyTo(memoryStream);
 
                 img = new()
                 {
-                    Source = Microsoft.Maui.Controls.ImageSource.FromStream(() => new MemoryStream(memoryStream.GetBuffer())),
+                    Source = Microsoft.Maui.Controls.ImageSource.FromStream(() => new MemoryStream(memoryStream.ToArray())),
                     HorizontalOptions = Microsoft.Maui.Controls.LayoutOptions.FillAndExpand,
                     VerticalOptions = Microsoft.Maui.Controls.LayoutOptions.FillAndExpand
                 };
@@ -177,8 +177,8 @@ internal class UtilsFilesData
 
             using (MemoryStream memoryStream = new())
             {
-                entry.Open().CopyTo(memoryStream);
-                imgSrc = Microsoft.Maui.Controls.ImageSource.FromStream(() => new MemoryStream(memoryStream.GetBuffer()));
+                using (Stream stream = entry.Open()) stream.CopyTo(memoryStream);
+                imgSrc = Microsoft.Maui.Controls.ImageSource.FromStream(() => new MemoryStream(memoryStream.ToArray()));
             }
 
             return imgSrc;
@@ -205,10 +205,9 @@ internal class UtilsFilesData
 
             using (MemoryStream memoryStream1 = new())
             {
-                entry.Open().CopyTo(memoryStream1);
-                // GetBuffer returns the whole internal buffer, which can be longer than the data
-                // written to it.
-                memoryStream = new MemoryStream(memoryStream1.GetBuffer());
+                using (Stream stream = entry.Open()) stream.CopyTo(memoryStream1);
+                // ToArray copies just the data written, not the whole internal buffer.
+                memoryStream = new MemoryStream(memoryStream1.ToArray());
             }
 
             return memoryStream;
@@ -252,9 +251,9 @@ internal class UtilsFilesData
             ZipArchiveEntry? entry = openZip.Entries.FirstOrDefault(item => item.FullName == zipFileName + "/" + name);
 
             if (entry == null) return null;
-            // Extraction needs the temp folder passed to TargetOpen; the folder is created if it
-            // does not exist.
-            if (Directory.CreateDirectory(dirTempUnZip) == null) return null;
+            // Extraction needs the temp folder passed to TargetOpen, so without one nothing is
+            // returned; the folder is created if it does not exist.
+            if (dirTempUnZip == null || Directory.CreateDirectory(dirTempUnZip) == null) return null;
 
             // One fixed file name per extension is reused, so a new extraction replaces the
             // previous media file of that type.

@@ -397,14 +397,13 @@ class UtilsFilesWork
                     if (await Application.Current.MainPage.DisplayAlert("!!! Odstranění dat / souborů !!!", "Skutečně odstranit data / soubor '" + ((DataShowItemUni01)data.ItemSelected).Name + "'", "Ano", "Ne") == true)
                     {
                         string toDelete = Path.Combine(localDir, (string)((DataShowItemUni01)data.ItemSelected).Value!);
-                        // Names ending in ".zip" are handled only as files and all others only as
-                        // directories, so a plain non-ZIP file in the list is not deleted by this
-                        // branch.
+                        // Names not ending in ".zip" may be directories; any file is deleted as a
+                        // file, whatever its extension.
                         if (!toDelete.EndsWith(".zip") && Directory.Exists(toDelete))
                         {
                             Directory.Delete(toDelete, true);
                         }
-                        if (toDelete.EndsWith(".zip") && File.Exists(toDelete))
+                        if (File.Exists(toDelete))
                         {
                             File.Delete(toDelete);
                         }
@@ -443,9 +442,9 @@ class UtilsFilesWork
                 if (!zipIn)
                 {
                     string zipFile = Path.Combine(localDir, (string)((DataShowItemUni01)data.ItemSelected).Value!);
-                    // Archives are unpacked into the data folder itself; extraction throws if a
-                    // target file already exists, since no overwrite flag is passed.
-                    ZipFile.ExtractToDirectory(zipFile, Path.Combine(localDir));
+                    // Archives are unpacked into the data folder itself; files that already exist
+                    // there are overwritten by the archive's.
+                    ZipFile.ExtractToDirectory(zipFile, Path.Combine(localDir), true);
                 }
                 else
                 {
@@ -523,12 +522,11 @@ class UtilsFilesWork
 
                     foreach (DefaultItem fi in defaultFiles)
                     {
-                        // The count includes files whose copy failed, since the result of
-                        // FileInternalToExternal is not checked.
+                        // Only files whose copy succeeded are counted.
                         if ((bool)((DataShowItemUni01)data.ItemSelected).Value! || !((bool)fi.Tag!))
                         {
-                            await FileInternalToExternal(fi.Dir, fi.Name, localDir, fi.Name);
-                            ++count;
+                            if (await FileInternalToExternal(fi.Dir, fi.Name, localDir, fi.Name))
+                                ++count;
                         }
                     }
                     await Application.Current.MainPage.DisplayAlert("Výchozí data", "Použitých dat / souborů: " + count, "OK");
@@ -536,9 +534,9 @@ class UtilsFilesWork
                 else if (data.ItemSelected != null)
                 {
                     string fileName = (string)((DataShowItemUni01)data.ItemSelected).Value!;
-                    await FileInternalToExternal((string)((DataShowItemUni01)data.ItemSelected).Tag!, fileName, localDir, fileName);
-                    await Application.Current.MainPage.DisplayAlert("Výchozí data", "Použitá data / soubor\n'" + ((DataShowItemUni01)data.ItemSelected).Name, "OK");
-                    delDone?.Invoke(EnDoneSelect.OK, fileName);
+                    bool done = await FileInternalToExternal((string)((DataShowItemUni01)data.ItemSelected).Tag!, fileName, localDir, fileName);
+                    await Application.Current.MainPage.DisplayAlert("Výchozí data", (done ? "Použitá" : "Nepovedlo se použít") + " data / soubor\n'" + ((DataShowItemUni01)data.ItemSelected).Name, "OK");
+                    delDone?.Invoke(done ? EnDoneSelect.OK : EnDoneSelect.Failed, fileName);
                 }
             }
         });

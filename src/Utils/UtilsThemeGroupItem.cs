@@ -175,18 +175,21 @@ namespace Utils
                     if (theme != null)
                     {
                         // The loop counter is the result: ThemeActive stops at the first theme
-                        // whose name matches.
+                        // whose name matches. A name that matches none keeps the active theme.
+                        int themeLast = ThemeActive;
                         for (ThemeActive = 0; ThemeActive < ThemeValues.Count; ThemeActive++)
                         {
                             if ((action == EnSetAction.Name && ThemeValues[ThemeActive].Name == theme) || 
                                 (action == EnSetAction.NameShort && ThemeValues[ThemeActive].NameShort == theme))
                             { break; }
                         }
+                        if (ThemeActive == ThemeValues.Count) ThemeActive = themeLast;
                     }
                     if (group != null)
                     {
                         // The group search works the same way, leaving the active theme's
-                        // groupActive on the first match.
+                        // groupActive on the first match, or as it was when none matches.
+                        int groupLast = ThemeValues[ThemeActive].groupActive;
                         for (ThemeValues[ThemeActive].groupActive = 0;
                             ThemeValues[ThemeActive].groupActive <
                                 ThemeValues[ThemeActive].groups.Count; ThemeValues[ThemeActive].groupActive++)
@@ -195,6 +198,7 @@ namespace Utils
                                 (action == EnSetAction.NameShort && ThemeValues[ThemeActive].groups[ThemeValues[ThemeActive].groupActive].NameShort == group))
                             { break; }
                         }
+                        if (ThemeValues[ThemeActive].groupActive == ThemeValues[ThemeActive].groups.Count) ThemeValues[ThemeActive].groupActive = groupLast;
                     }
                     // Name and NameShort report true whether or not a name matched.
                     ret = true;

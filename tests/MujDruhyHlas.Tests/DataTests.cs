@@ -63,6 +63,15 @@ public class DataTests
         app.Do("tap Rozbalit");
         app.Do("tap Název: Moje");
         Assert.Equal("#THEME Moje\n", File.ReadAllText(Path.Combine(pack, "Main.txt")));
+        File.WriteAllText(Path.Combine(pack, "Main.txt"), "#THEME Jiné\n");
+        app.Do("tap Rozbalit");
+        Assert.DoesNotContain("ERROR", app.Do("tap Název: Moje"));
+        Assert.Equal("#THEME Moje\n", File.ReadAllText(Path.Combine(pack, "Main.txt")));
+        File.WriteAllText(Path.Combine(pack, "..", "Popis.txt"), "Moje slova");
+        app.Do("tap Odstranit");
+        app.Do("tap Název: Popis.txt");
+        app.Do("answer Ano");
+        Assert.False(File.Exists(Path.Combine(pack, "..", "Popis.txt")));
     }
 
     [Fact]

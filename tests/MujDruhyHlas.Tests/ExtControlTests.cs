@@ -18,6 +18,45 @@ public class ExtControlTests
         app.Do("key VcNumPadEnter");
         Assert.Contains("* Mám žízeň", app.Do("key VcNumPad2"));
         Assert.Contains("SPEAK: Mám žízeň, prosím o pití.", app.Do("key VcNumPadEnter"));
+        app.Do("key VcNumPadEnter");
+        app.Do("key VcNumPad2");
+        app.Do("key VcNumPadAdd");
+        app.Do("key VcNumPad2");
+        Assert.Contains("* Mám hlad", app.Do("key VcNumPadEnter"));
+        Assert.Contains("SPEAK: Mám hlad", app.Do("key VcNumPadEnter"));
+    }
+
+    [Fact]
+    public void NumPad_InSentencesWithoutData_GoesBackToTheModes()
+    {
+        using var app = new AppRun(null, ExtDev);
+        app.Do("tap Intro");
+        app.Do("tap Věty");
+        Assert.DoesNotContain("ERROR", app.Do("key VcNumPad2"));
+        Assert.Contains("* Obrázky", app.Do("key VcNumPad6"));
+    }
+
+    [Fact]
+    public void NumPad_InWrite_OwnLayout_WideKeysFromColumnOne_NoKeyInTheFirstCell()
+    {
+        static string Key(int row, int column, int span, string text) => $"<KeyboardGridKey><Position Row=\"{row}\" Column=\"{column}\" ColumnSpan=\"{span}\" /><Design BackColorHex=\"FFFFFFFF\" KeyType=\"Text\" TextShow=\"{text}\" Image=\"\" /><Action TextColorHex=\"FF000000\" KeyAction=\"Text\" TextOut=\"{text}\" /></KeyboardGridKey>";
+        var keys = Key(1, 2, 0, "b") + Key(1, 3, 0, "c") + Key(1, 4, 0, "x") + Key(2, 1, 3, "d") + Key(2, 4, 0, "f") + Key(3, 1, 0, "g") + Key(3, 2, 0, "h") + Key(3, 3, 0, "i") + Key(3, 4, 0, "j");
+        string Layout(string prms) => $"<?xml version=\"1.0\" encoding=\"utf-8\"?><KeyboardLayout KbdType=\"Grid\" KbdVer=\"1\"><Layout Rows=\"3\" Columns=\"4\" Prms=\"{prms}\" /><Design BackColorHex=\"FF808080\" /><Keys>{keys}</Keys></KeyboardLayout>";
+        var dir = Directory.CreateTempSubdirectory("mdh-").FullName;
+        AppRun.Pack(dir, "write/kbds", "Vlastni", ("KeyboardLayoutA.xml", Layout("LowerCase Numeric")), ("KeyboardLayoutB.xml", Layout("UpperCase")));
+        using var app = new AppRun(dir, ExtDev, ("WriteKbdName", "Vlastni.zip"));
+        Assert.Contains("b | c | x", app.Do("tap Intro"));
+        app.Do("key VcNumPad6");
+        Assert.Contains("* h", app.Do("key VcNumPad2"));
+        Assert.Contains("* b", app.Do("key VcNumPad8"));
+        app.Do("key VcNumPad2");
+        app.Do("key VcNumPad6");
+        Assert.Contains("* d", app.Do("key VcNumPad8"));
+        Assert.Contains("text \"d\"", app.Do("key VcNumPadEnter"));
+        app.Do("key VcNumPad2");
+        Assert.DoesNotContain("ERROR", app.Do("key VcNumPad2"));
+        Assert.DoesNotContain("ERROR", app.Do("key VcNumPadEnter"));
+        Assert.Contains("* b", app.Do("key VcNumPad6"));
     }
 
     [Fact]

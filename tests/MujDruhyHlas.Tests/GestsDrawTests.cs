@@ -22,6 +22,25 @@ public class GestsDrawTests
     }
 
     [Fact]
+    public void Gestures_RelativePack_BlockSizesInPercentOfThePicture()
+    {
+        var dir = Directory.CreateTempSubdirectory("mdh-").FullName;
+        AppRun.Pack(dir, "gests", "Rel", ("Main.txt", "#THEME Rel;Rel\n#FILE Gestures.txt\n"),
+            ("Gestures.txt", "#PICTURE metro.png\n#RESOLUTION RELATIVE\n#BLOCKSIZEX 10\n#BLOCKSIZEY 10\nX10Y12.5,X30Y12.5 Jedu\n"));
+        var name = "Metro Typ A [Pub=ExampleSoft][Ver=V01.00.000][Lng=CZ]";
+        using (var bundled = System.IO.Compression.ZipFile.OpenRead(Path.Combine(AppContext.BaseDirectory, "Raw", "FilesExt", "gests", name + ".zip")))
+        using (var zip = System.IO.Compression.ZipFile.Open(Path.Combine(dir, "external", "Documents", "Data", "tasks", "gests", "Rel.zip"), System.IO.Compression.ZipArchiveMode.Update))
+        using (var png = zip.CreateEntry("Rel/metro.png").Open())
+            bundled.GetEntry(name + "/metro.png")!.Open().CopyTo(png);
+        using var app = new AppRun(dir);
+        app.Do("tap Intro");
+        var screen = app.Do("tap Gesta");
+        Assert.Contains("fill-rect #A0AAAAAA 250,10 100x80", screen);
+        Assert.Contains("fill-rect #A0AAAAAA 350,10 100x80", screen);
+        Assert.Contains("SPEAK: Jedu", app.Do("drag gvDraw 300,50 400,50"));
+    }
+
+    [Fact]
     public void Gestures_DragOffTheBlocksPans_ZeroResets()
     {
         using var app = AppRun.WithDefaults();
@@ -38,8 +57,8 @@ public class GestsDrawTests
         app.Do("drag gvDraw 10,10 20,20 30,30");
         app.Do("tap Color0");
         var screen = app.Do("drag gvDraw 50,50 60,60");
-        Assert.Contains("path #000000 points=2", screen);
-        Assert.Contains("path #FF0000 points=1", screen);
+        Assert.Contains("path #000000 points=3", screen);
+        Assert.Contains("path #FF0000 points=2", screen);
         Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(app.Do("hold gvDraw 10"), "path ").Count);
         screen = app.Do("tap ClearLast");
         Assert.Contains("path #000000", screen);

@@ -39,6 +39,23 @@ public class SentsTests
     }
 
     [Fact]
+    public void AppGoTo_UnknownThemeOrGroup_StaysWhereItWas()
+    {
+        var dir = Directory.CreateTempSubdirectory("mdh-").FullName;
+        AppRun.Pack(dir, "sents", "Moje", ("Main.txt", "#THEME Moje;M\n#FILE S.txt\n"),
+            ("S.txt", "#GROUP Jedna;J\nNikam;;AppGoTo[Theme Nic][Group Jedna]\nJinam;;AppGoTo[Theme Moje][Group Nic]\n"));
+        using var app = new AppRun(dir);
+        app.Do("tap Intro");
+        app.Do("tap Věty");
+        foreach (var item in new[] { "Nikam", "Jinam" })
+        {
+            var screen = app.Do("tap " + item);
+            Assert.DoesNotContain("ERROR", screen);
+            Assert.Contains("#List M / J", screen);
+        }
+    }
+
+    [Fact]
     public void BrokenPack_AlertedOnce_OtherPackStillLoads_NoPackShowsHintOnce()
     {
         var dir = Directory.CreateTempSubdirectory("mdh-").FullName;

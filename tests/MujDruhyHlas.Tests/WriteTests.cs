@@ -43,6 +43,15 @@ public class WriteTests
     }
 
     [Fact]
+    public void LongPress_AgainAfterAQuickRelease_SelectsAgain()
+    {
+        using var app = AppRun.WithDefaults(("WriteTimeSelectToEnd", "0.1"));
+        app.Do("tap a");
+        Assert.Contains("shadow", app.Do("hold gvWriteText 300"));
+        Assert.Contains("shadow", app.Do("hold gvWriteText 300"));
+    }
+
+    [Fact]
     public void LayoutKey_SwitchesLayouts_ShiftMakesOneCapital()
     {
         using var app = AppRun.WithDefaults();
@@ -83,5 +92,21 @@ public class WriteTests
         using var app = new AppRun(dir, ("WriteKbdName", "Test.zip"));
         app.Do("tap Intro");
         Assert.Contains("q | w | e", app.Do("tap ABC"));
+    }
+
+    [Fact]
+    public void AbbreviationPack_LinesWithoutASpaceAreSkipped()
+    {
+        var dir = Directory.CreateTempSubdirectory("mdh-").FullName;
+        var kbds = Path.Combine(dir, "external", "Documents", "Data", "tasks", "write", "kbds");
+        Directory.CreateDirectory(kbds);
+        var kbd = "Vychozi Typ C [Pub=ExampleSoft][Ver=V01.00.001][Lng=CZ].zip";
+        File.Copy(Path.Combine(AppContext.BaseDirectory, "Raw", "FilesExt", "write", "kbds", kbd), Path.Combine(kbds, kbd));
+        AppRun.Pack(dir, "write/abvs", "Moje", ("Main.txt", "#FILE Z.txt\n"), ("Z.txt", "ab\n\nxy Ahoj světe\n"));
+        using var app = new AppRun(dir, ("WriteKbdName", kbd));
+        Assert.DoesNotContain("zkratek", app.Do("tap Intro"));
+        app.Do("tap x");
+        app.Do("tap y");
+        Assert.Contains("text \"Ahoj světe\"", app.Do("tap Zkr"));
     }
 }

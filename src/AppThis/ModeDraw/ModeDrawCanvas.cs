@@ -39,6 +39,8 @@ internal class ModeDrawCanvas : IDrawable
                 // The new segment takes the colour chosen at stroke start, so a later colour
                 // change leaves finished strokes as they were.
                 SegmentDraw sg = new() { DrawColor = colors[ColorIndex] };
+                // The stroke starts at the touch-down point.
+                sg.DrawPath.MoveTo(x, y);
                 Segments.Add(sg);
             }
             else
@@ -57,8 +59,8 @@ internal class ModeDrawCanvas : IDrawable
             // Walking backwards keeps RemoveAt from shifting entries not yet checked.
             while (--indx >= 0)
             {
-                // A touch with no drag leaves an empty path, which is dropped here.
-                if (Segments[indx].DrawPath.Count == 0)
+                // A touch with no drag leaves only the start point, which is dropped here.
+                if (Segments[indx].DrawPath.Count <= 1)
                 {
                     Segments.RemoveAt(indx);
                 }

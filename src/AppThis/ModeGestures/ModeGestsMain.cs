@@ -194,14 +194,12 @@ namespace AppThis.ModeGestures
                                     continue;
                                 case EnFilePosType.Relative:
                                     // Relative and Matrix use pictureWidth and pictureHeight, so
-                                    // the picture size must be set first. Relative also uses
-                                    // column and row, which only a matrix #RESOLUTION line sets;
-                                    // if they are still 0 the division gives infinity and the int
-                                    // cast gives no usable size.
+                                    // the picture size must be set first. Relative sizes are in
+                                    // percent of the picture, like Relative positions.
                                     if (name == "#BLOCKSIZEX")
-                                        blockWidth = (int)((double)pictureWidth / column * size);
+                                        blockWidth = (int)((double)pictureWidth / 100 * size);
                                     if (name == "#BLOCKSIZEY")
-                                        blockHeight = (int)((double)pictureHeight / row * size);
+                                        blockHeight = (int)((double)pictureHeight / 100 * size);
                                     continue;
                                 case EnFilePosType.Matrix:
                                     // Matrix example: with a picture 1000 wide and a size of 10,

@@ -84,6 +84,8 @@ public partial class ModePictsContent : ContentView
         lInfo.Text = action == UtilsThemeGroupItem.EnThemeGroupItems.Theme ? "[Témata]":ModePictsMain.ThemeGroupItem.ThemeValues[ModePictsMain.ThemeGroupItem.ThemeActive].NameShort + " / [Skupiny]";
 
         gPictsData.Children.Clear();
+        // The new list starts at its first entry.
+        itemShowNum = 0;
         // The callback runs when a list entry is chosen. Choosing a theme makes it active and
         // opens its group list. Choosing a group makes it active and shows its pictures.
         var stackLayout = ModePictsMain.ThemeGroupItem.CreateThemeGroupList(action, GlobalSetup.Data.PictsListFontSize, GlobalSetup.Data.PictsListNumbers, (type, index) =>
@@ -108,6 +110,11 @@ public partial class ModePictsContent : ContentView
         // ShowThemeGroupItems enables them again.
         lPrev.IsEnabled = lNext.IsEnabled = false;
         zobrazeno = action;
+
+        if (selectFirst)
+        {
+            ShowRequiredItemInList(EnShowItemPos.Number | EnShowItemPos.Select, 1);
+        }
     }
     
     /// <summary>
@@ -129,10 +136,9 @@ public partial class ModePictsContent : ContentView
 
     public void ShowThemeGroupItems(UtilsThemeGroupItem.EnSetAction action, string? theme = null, string? group = null)
     {
-        // The notice is added without clearing the children first, so repeated calls stack further
-        // copies.
         if (ModePictsMain.ThemeGroupItem.IsData==false)
         {
+            gPictsData.Children.Clear();
             gPictsData.Children.Add(new Label() { Text ="Nejsou dostupné žádné 'Obrázky'!\nPřejdete do nastavení:\n- Použijte výchozí z aplikace\n- Stáhněte potřebné z WWW", 
                 FontSize= GlobalSetup.Data.PictsListFontSize,
                 FontAttributes= FontAttributes.Bold,
@@ -154,6 +160,8 @@ public partial class ModePictsContent : ContentView
             lPrev.IsEnabled = (i > 0);
             lNext.IsEnabled = (i < ModePictsMain.ThemeGroupItem.ThemeValues[ModePictsMain.ThemeGroupItem.ThemeActive].groups.Count - 1);
         }
+        // The first move down goes to the first row of pictures, not on from the list's index.
+        itemShowNum = -1; itemSubShowNum = 0;
         zobrazeno = UtilsThemeGroupItem.EnThemeGroupItems.Items;
     }
 

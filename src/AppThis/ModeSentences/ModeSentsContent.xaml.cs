@@ -136,7 +136,8 @@ public partial class ModeSentsContent : ContentView
     public void Focus(bool select)
     {
         // Same layout assumption as ExtControl: the first child must be a ScrollView with a
-        // StackLayout.
+        // StackLayout; without loaded data there is nothing to select.
+        if (!ModeSentsMain.ThemeGroupItem.IsData) return;
         var scrollView = (ScrollView)this.gSentsData.Children[0];
         StackLayout stLay = (StackLayout)(scrollView.Content);
 
@@ -292,6 +293,8 @@ public partial class ModeSentsContent : ContentView
         {
             ModeSentsMain.typZobrazeni = Utils.UtilsThemeGroupItem.EnThemeGroupItems.Items;
 
+            // The group's view is reused, so the index it kept from an earlier visit is reset too.
+            ExtControlItem(EnItemAct.First, (StackLayout)((ScrollView)this.gSentsData.Children[0]).Content);
             ShowRequiredItemInList(EnShowItemPos.Number | EnShowItemPos.Select, 1);
         }
     }
@@ -474,8 +477,9 @@ public partial class ModeSentsContent : ContentView
     /// <returns>Odejít (True)</returns>
     public async Task<bool> ExtControl(Global.GlobalConsts.EnExtControl extAct)
     {
-        // Assumes the data grid's first child is a ScrollView holding a StackLayout; when no data
-        // is loaded the grid holds only the warning Label and this cast fails.
+        // The data grid's first child is a ScrollView holding a StackLayout. Without loaded data
+        // there is nothing to move over, so control goes back to choosing a mode.
+        if (!ModeSentsMain.ThemeGroupItem.IsData) return true;
         var scrollView = (ScrollView)this.gSentsData.Children[0];
         StackLayout stLay = (StackLayout)scrollView.Content;
         Label lblElm = null;

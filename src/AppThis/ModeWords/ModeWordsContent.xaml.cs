@@ -94,6 +94,8 @@ public partial class ModeWordsContent : ContentView
         lInfo.Text = action == EnThemeGroupItems.Theme ? "[Témata]" : ModeWordsMain.ThemeGroupItem.ThemeValues[ModeWordsMain.ThemeGroupItem.ThemeActive].NameShort + " / [Skupiny]";
 
         gWordsData.Children.Clear();
+        // The new list starts at its first entry.
+        itemShowNum = 0;
         StackLayout sl = ModeWordsMain.ThemeGroupItem.CreateThemeGroupList(action, GlobalSetup.Data.SentsListFontSize, GlobalSetup.Data.SentsListNumbers, SLOnTapped);
         gWordsData.Children.Add(new ScrollView() { Content = sl });
 
@@ -127,6 +129,7 @@ public partial class ModeWordsContent : ContentView
     {
         if (!ModeWordsMain.ThemeGroupItem.IsData)
         {
+            gWordsData.Children.Clear();
             gWordsData.Children.Add(new Label()
             {
                 Text = "Nejsou dostupná žádná 'Slova'!\nPřejdete do nastavení:\n- Použijte výchozí z aplikace\n- Stáhněte potřebné z WWW",
@@ -170,6 +173,7 @@ public partial class ModeWordsContent : ContentView
                 if (item is Label)
                 {
                     (item as Label).BackgroundColor = Color.FromRgb(180, 250, 180);
+                    viewLast = item as View;
 
                     lastX = Grid.GetColumn(item as View);
                     lastY = Grid.GetRow(item as View);

@@ -28,9 +28,8 @@ namespace AppThis.ModeWords
         //****************************************
         public static async Task TextSpeak(View ve)
         {
-            // A view tapped after Clear no longer has an entry here, so the lookup throws instead
-            // of returning null.
-            DataItem di = dicts[ve];
+            // A view tapped after Clear no longer has an entry here and is ignored.
+            DataItem di = dicts.GetValueOrDefault(ve);
             if (di != null)
             {
                 if (!string.IsNullOrEmpty(di.OutText))
@@ -337,8 +336,7 @@ namespace AppThis.ModeWords
                 if (GlobalSetup.Data.WordsItemVerLineYes)
                 {
                     // Odd columns are the separator columns added for the header. Each line starts
-                    // at row 0 and spans Count - 1 rows. For example, with four rows it covers
-                    // rows 0 to 2 and leaves out the last row.
+                    // at row 0 and spans every row.
                     for (int i = 0; i < gr!.ColumnDefinitions.Count; i++)
                     {
                         if (i % 2 != 0)
@@ -353,7 +351,7 @@ namespace AppThis.ModeWords
                             gr.Children.Add(ve);
                             Grid.SetColumn(ve, i);
                             Grid.SetRow(ve, 0);
-                            Grid.SetRowSpan(ve, gr.RowDefinitions.Count - 1);
+                            Grid.SetRowSpan(ve, gr.RowDefinitions.Count);
                         }
                     }
                 }

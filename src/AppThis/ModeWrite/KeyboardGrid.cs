@@ -37,6 +37,7 @@ namespace AppThis.ModeWrite
             /// Cases are picked with HasFlag, so a layout can carry several bits, e.g. Numeric |
             /// UpperCase = 0x06.
             /// </summary>
+            [Flags]
             public enum EnLayoutPrms
             {
                 None = 0x00,

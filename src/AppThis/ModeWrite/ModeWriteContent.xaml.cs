@@ -146,6 +146,7 @@ namespace AppThis.ModeWrite
             if (!timerTouch.IsRunning)
             {
                 timeStart = DateTime.Now;
+                timeMax = false;
                 timerTouch.Start();
             }
         }
@@ -406,8 +407,9 @@ namespace AppThis.ModeWrite
                                                 RichTextBoxDraw.charsNew.Add(rtb);
                                             RichTextBoxWork.Items.Insert(loadIndex++, rtb);
                                         }
-                                        // The cursor ends after the last inserted character.
-                                        RichTextBoxWork.Items[loadIndex - 1].Cursor = RTBItemText.EnCursor.Post;
+                                        // The cursor ends after the last inserted character, and
+                                        // only there.
+                                        RichTextBoxWork.SetCursor(loadIndex);
                                         RichTextBoxDraw.ReDrawType |= RichTextBoxDraw.EnReDrawType.Format;
                                     }
 
@@ -475,7 +477,7 @@ namespace AppThis.ModeWrite
                         b.Stroke = Brush.Black;
                         b.StrokeThickness = 2;
                     }
-                    if (firstKey && !firstSetterYes)
+                    if (firstKey && !firstSetterYes && b != null)
                     {
                         b.Stroke = Brush.Green;
                         b.StrokeThickness = 5;
@@ -528,7 +530,7 @@ namespace AppThis.ModeWrite
                             // The cell above may be covered by a wider key that starts further
                             // left; it is accepted only if its span reaches exactly to this
                             // column.
-                            for (int i = 1; i < posKeyX; i++)
+                            for (int i = 1; i <= posKeyX; i++)
                             {
                                 find_item = GetKeyFromActiveLayout(g, posKeyX - i, posKeyY);
                                 if (find_item != null)
@@ -537,6 +539,7 @@ namespace AppThis.ModeWrite
                                         posKeyX -= i;
                                         break;
                                     }
+                                find_item = null;
                             }
                         }
 
@@ -568,7 +571,9 @@ namespace AppThis.ModeWrite
                     moveDown = true;
                     break;
                 case EnExtControl.InHit:
-                    if (ModeWriteMain.KeyHit(GetKeyFromActiveLayout(g, posKeyX, posKeyY)))
+                    // No key stands at the first cell of a layout that leaves it empty.
+                    find_item = GetKeyFromActiveLayout(g, posKeyX, posKeyY);
+                    if (find_item != null && ModeWriteMain.KeyHit(find_item))
                     {
                         Focus(true);
                     }
@@ -589,7 +594,7 @@ namespace AppThis.ModeWrite
 
                     if (find_item == null)
                     {
-                        for (int i = 1; i < posKeyX; i++)
+                        for (int i = 1; i <= posKeyX; i++)
                         {
                             find_item = GetKeyFromActiveLayout(g, posKeyX - i, posKeyY);
                             if (find_item != null)

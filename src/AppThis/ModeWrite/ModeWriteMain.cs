@@ -314,7 +314,8 @@ namespace AppThis.ModeWrite
             if (lines == null || lines.Length == 0) return;
             foreach (string line in lines)
             {
-                if (!line.StartsWith("!"))
+                // A line without a space (an empty line too) holds no abbreviation and is skipped.
+                if (!line.StartsWith("!") && line.Contains(' '))
                 {
                     // Key and value are split at the first space, e.g. "ap apod." gives key "ap"
                     // and value "apod.".

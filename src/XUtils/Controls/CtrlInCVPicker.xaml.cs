@@ -25,7 +25,6 @@ namespace XUtils.Controls
                 propertyChanging: (bindable, oldValue, newValue) =>
                 {
                     var item = bindable as CtrlInCVPicker;
-                    // Text and Prefix both write this label, so whichever is set last is shown.
                     item.labelLocal.Text = (string)newValue;
                 }
             );
@@ -113,12 +112,7 @@ namespace XUtils.Controls
                 returnType: typeof(string),
                 declaringType: typeof(CtrlInCVPicker),
                 defaultValue: string.Empty,
-                defaultBindingMode: BindingMode.TwoWay,
-                propertyChanging: (bindable, oldValue, newValue) =>
-                {
-                    var item = bindable as CtrlInCVPicker;
-                    item.labelLocal.Text = (string)newValue;
-                }
+                defaultBindingMode: BindingMode.TwoWay
             );
         public string Prefix
         {

@@ -224,11 +224,12 @@ public partial class CtrlInCVStepper : ContentView
 				if (Values is List<int>) infoLocal.Text = $"[{((List<int>)Values)[(int)stepperLocal.Value].ToString("D")}{ValueText}]";
 				if (Values is List<double>)
 				{
-					string s = $"{((List<double>)Values)[(int)stepperLocal.Value].ToString("F" + DecPlaces.ToString())}{ValueText}";
-					// Both '.' and ',' are trimmed because ToString follows the current culture's
-					// separator, e.g. "2.50" becomes "2.5" and "3.00" becomes "3".
-					if (!RightZeroes) s = s.TrimEnd('0', '.', ',');
-					infoLocal.Text = $"[{s}]";
+					string s = $"{((List<double>)Values)[(int)stepperLocal.Value].ToString("F" + DecPlaces.ToString())}";
+					// Only decimal places are trimmed, before the ValueText suffix; both '.' and ','
+					// because ToString follows the current culture's separator, e.g. "2.50" becomes
+					// "2.5", "3.00" becomes "3" and "10" stays.
+					if (!RightZeroes && DecPlaces > 0) s = s.TrimEnd('0').TrimEnd('.', ',');
+					infoLocal.Text = $"[{s}{ValueText}]";
 				}
 				break;
 		}

@@ -53,7 +53,8 @@ public partial class CtrlInCVSwitch : ContentView
 
     public bool Value
     {
-        get => (bool)GetValue(ValueProperty);
+        // A binding can store null, which reads as off.
+        get => (bool?)GetValue(ValueProperty) ?? false;
         set
         {
             SetValue(ValueProperty, value);
@@ -76,14 +77,14 @@ public partial class CtrlInCVSwitch : ContentView
                 tCtrlInCVSwitch.contentItems.Children.Clear();
                 // Only an exact StackLayout is unpacked into its children; any other view,
                 // including types derived from it, is added as one item.
-                if (newValue.GetType() == typeof(StackLayout))
+                if (newValue?.GetType() == typeof(StackLayout))
                 {
                     foreach (View itemNew in (newValue as StackLayout).Children)
                     {
                         tCtrlInCVSwitch.contentItems.Children.Add(itemNew);
                     }
                 }
-                else
+                else if (newValue != null)
                 {
                     tCtrlInCVSwitch.contentItems.Children.Add(newValue as View);
                 }
@@ -107,7 +108,8 @@ public partial class CtrlInCVSwitch : ContentView
 
     private void SwitchOnToggled(object sender, ToggledEventArgs e)
     {
-        Value = (sender as Switch).IsToggled;
+        // Set through the property itself, so listeners are told once, here.
+        SetValue(ValueProperty, (sender as Switch).IsToggled);
         ValueChanged?.Invoke(this, null);
     }
 

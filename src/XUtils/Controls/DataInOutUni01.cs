@@ -86,9 +86,12 @@ public class DataInOutUni01
             }
             else if (this.ItemsToSelect.GetType() == typeof(ObservableCollection<DataShowItemUni01>))
             {
-                // The caller's own collection becomes Items, not a copy. The cancel entry below is
-                // inserted into it, and the next UpDate clears it.
-                Items = (ObservableCollection<DataShowItemUni01>)ItemsToSelect;
+                // The entries are copied, so the cancel entry and the next UpDate leave the
+                // caller's own collection alone.
+                foreach (DataShowItemUni01 item in (ObservableCollection<DataShowItemUni01>)ItemsToSelect)
+                {
+                    Items.Add(item);
+                }
             }
 
             //
@@ -207,7 +210,7 @@ public class DataInOutUni01
     {
         // Walks backwards so RemoveAt does not shift entries not yet visited. Only Item entries
         // go, so cancel, separator, info and colour entries remain.
-        for(int i = this.Items.Count; --i > 0;)
+        for(int i = this.Items.Count; --i >= 0;)
         {
             if(this.Items[i].ItemType == DataShowItemUni01.EnItemType.Item)
             {

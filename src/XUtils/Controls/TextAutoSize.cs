@@ -53,8 +53,11 @@ internal class TextAutoSize {
     int actMaxFontSize = 0;
 
     foreach (var item in visElms) {
+      double fontSizeOld = item is Label label ? label.FontSize : item is Button button ? button.FontSize : 0;
       actMaxFontSize = GetMaxFontSize(item, min, max);
       maxFontSize = Math.Min(maxFontSize, actMaxFontSize);
+      // The search leaves the element at its last tried size, so without setYes it gets its own back.
+      if (!setYes) SetFontSize(item, fontSizeOld);
     }
     if (setYes) {
       foreach (var item in visElms) SetFontSize(item, maxFontSize);
@@ -86,7 +89,7 @@ internal class TextAutoSize {
     return (measure.Width, measure.Height);
   }
 
-  private static void SetFontSize(VisualElement visElm, int fontSize) {
+  private static void SetFontSize(VisualElement visElm, double fontSize) {
     switch (visElm) {
       case Label label:
         label.FontSize = fontSize;

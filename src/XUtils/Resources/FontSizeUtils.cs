@@ -23,10 +23,12 @@ namespace XUtils.Resources
 
         public static void SetParams(EnumTextSize fontSizeEnum, Double fontSizeCustum = 0, Double buttonHeightTimes = 2.2f)
         {
-            if (fontSizeEnum != EnumTextSize.Custom)
+            // None (not set) leaves the text size unchanged. Custom skips the lookup and keeps
+            // fontSizeCustum.
+            if (fontSizeEnum == EnumTextSize.None)
+                fontSizeCustum = Double.MaxValue;
+            else if (fontSizeEnum != EnumTextSize.Custom)
             {
-                // None has no NamedSize counterpart, so Enum.Parse throws for it. Custom skips the
-                // lookup and keeps fontSizeCustum.
                 fontSizeCustum = Device.GetNamedSize((NamedSize)Enum.Parse(typeof(NamedSize), fontSizeEnum.ToString()),
                                     typeof(Label));
             }
@@ -46,7 +48,8 @@ namespace XUtils.Resources
                     Application.Current.Resources["StyleResTextSizeV2"] = fontSize * 1.06f;
                     Application.Current.Resources["StyleResTextSizeV3"] = fontSize * 1.2f;
                 }
-                if (buttonHeightTimes != Double.MaxValue)
+                // The button height is computed from the text size, so it stays too when that does.
+                if (buttonHeightTimes != Double.MaxValue && fontSize != Double.MaxValue)
                 {
                     Application.Current.Resources["StyleResButtonHeightV2"] = fontSize * 1.06f * buttonHeightTimes;
                 }

@@ -78,7 +78,7 @@ internal class PlatformWinUtils
                 if (data.ItemSelected != null)
                 {
                     delAppSizeSelect?.Invoke((EnAppSize)data.ItemSelected);
-                    await Application.Current.MainPage.DisplayAlert("Změna velikosti aplikace", "Po změně velikosti je potřeba aplikaci ukončit a opět spustit!", "Ano");
+                    if (infoYes) await Application.Current.MainPage.DisplayAlert("Změna velikosti aplikace", "Po změně velikosti je potřeba aplikaci ukončit a opět spustit!", "Ano");
                 }
                 data.OnSelect = null;
             }

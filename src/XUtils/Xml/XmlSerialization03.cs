@@ -55,7 +55,7 @@ namespace XUtils.Xml
         }
         public static void ClassToXmlFile<T>( string filePathName, T t, EnFormatParams param = EnFormatParams.Normal) where T : class, new()
         {
-            using (Stream stream = File.OpenWrite(filePathName))
+            using (Stream stream = File.Create(filePathName))
             {
                 try
                 {

@@ -110,19 +110,19 @@ public class UsbHidDevBase {
     /// buffer returned is ReportInBytesAns itself, so the next answer overwrites it.
     /// </summary>
     public async Task<(USBHIDConsts.EnCmnStatus cmnStatus, byte[]? buffer)> ReportSendAndReceive(AppThis.Global.GlobalConsts.EnExtDevCmds cmd = AppThis.Global.GlobalConsts.EnExtDevCmds.None, int waitTimeMillis = 0) {
-        ansWaitState = AnswerState.None;
-        ansWaitCmd = AppThis.Global.GlobalConsts.EnExtDevCmds.None;
+        // The wait is set up before sending, so an answer that comes at once still reaches it.
+        ansWaitState = waitTimeMillis == 0 ? AnswerState.None : AnswerState.Wait;
+        ansWaitCmd = waitTimeMillis == 0 ? AppThis.Global.GlobalConsts.EnExtDevCmds.None : cmd;
         //pošlou se data, pokud se neodešlou, končí se
         var doneOutSend = await ReportOutSend();
         if (doneOutSend != CommunConsts.EnDone.Ok) {
+            ansWaitState = AnswerState.None;
             return (USBHIDConsts.EnCmnStatus.SendError, null);
         }
         //pokud se nečeká na odpověď, končí se
         if (waitTimeMillis == 0) return (USBHIDConsts.EnCmnStatus.OK, null);
 
         //čeká se na odpověď, které se zpracují odpovědi v příchozích datech
-        ansWaitState = AnswerState.Wait;
-        ansWaitCmd = cmd;
         int timeToWait = waitTimeMillis > 0 ? waitTimeMillis : ReportInTimeToWait;
         // Polls in 10 ms steps. For example, a 25 ms wait goes 25, 15, 5, 0, which is three sleeps
         // or 30 ms.
@@ -131,8 +131,7 @@ public class UsbHidDevBase {
             timeToWait = timeToWait - 10;
             if (timeToWait < 0) timeToWait = 0;
         }
-        // Within this class an expired wait leaves the state at Wait, which falls to the default
-        // case and returns Error.
+        // An expired wait leaves the state at Wait and returns TimeOut.
         switch (ansWaitState) {
             case AnswerState.Yes:
                 ansWaitState = AnswerState.None;
@@ -140,6 +139,7 @@ public class UsbHidDevBase {
             case AnswerState.Abort:
                 ansWaitState = AnswerState.None;
                 return (USBHIDConsts.EnCmnStatus.Abort, null);
+            case AnswerState.Wait:
             case AnswerState.TimeOut:
                 ansWaitState = AnswerState.None;
                 return (USBHIDConsts.EnCmnStatus.TimeOut, null);

@@ -9,6 +9,7 @@ public class USBHIDInfo {
     public string? Pid { get; set; }
     public string? SerialNumber { get; set; }
     public string Interface { get; set; } = "00";
+    public string? Path { get; set; }
 
     public byte ReportID { get; set; }
     public ushort OutputReportBytesLength { get; set; }

@@ -64,6 +64,8 @@ internal class UsbHidDevWin : UsbHidDevBase, IDisposable
     }
     this.Stop();
     UsbHidWin.CloseHandle(this.handle);
+    // A second Close must not close a handle that has since been given to something else.
+    this.handle = IntPtr.Zero;
   }
 
   public void Dispose() => this.Close();

@@ -201,7 +201,7 @@ public class UsbHidWin
             HidP_GetCaps(PreparsedData, ref Capabilities);
             // Report lengths are cast to ushort. Windows counts the leading report ID byte in
             // these lengths.
-            all.Add(new USBHIDInfo(path, GetItem(EnumItem.Vid, handle), GetItem(EnumItem.Pid, handle), GetItem(EnumItem.Manufac, handle), GetItem(EnumItem.Product, handle), GetItem(EnumItem.SerNum, handle), (ushort) Capabilities.OutputReportByteLength, (ushort) Capabilities.InputReportByteLength, (ushort) Capabilities.FeatureReportByteLength));
+            all.Add(new USBHIDInfo(GetItem(EnumItem.Manufac, handle), GetItem(EnumItem.Product, handle), GetItem(EnumItem.Vid, handle), GetItem(EnumItem.Pid, handle), GetItem(EnumItem.SerNum, handle), "00", (ushort) Capabilities.OutputReportByteLength, (ushort) Capabilities.InputReportByteLength, (ushort) Capabilities.FeatureReportByteLength) { Path = path });
             // Preparsed data is freed only when it was obtained. The handle is closed once the
             // data is copied, so each entry keeps only the path.
             if (PreparsedData != IntPtr.Zero)

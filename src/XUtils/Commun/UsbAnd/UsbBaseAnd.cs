@@ -54,7 +54,7 @@ internal class UsbBaseAnd {
     }
 
     public static async Task<(CommunConsts.EnDone done, string? ErrLine, UsbDevice dev, UsbDeviceConnection connect)> Connect(string devStr) {
-        CommunConsts.EnDone done = CommunConsts.EnDone.None;
+        CommunConsts.EnDone done = CommunConsts.EnDone.Ok;
         if (manager == null) {
             (done, var errLine) = Init();
             if (done != CommunConsts.EnDone.Ok) return (done, null, null!, null!);
