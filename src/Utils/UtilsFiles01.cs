@@ -36,12 +36,12 @@ internal class UtilsFiles01
 
         if (start == -1) return null;
 
-        int semikoloni = str.IndexOf(" ", start + 1);
+        int mezera = str.IndexOf(" ", start + 1);
         int konec = str.IndexOf("]", start + 1);
 
-        if (semikoloni == -1 || konec == -1 || semikoloni > konec) return null;
+        if (mezera == -1 || konec == -1 || mezera > konec) return null;
 
-        return str.Substring(semikoloni + 1, konec - semikoloni - 1);
+        return str.Substring(mezera + 1, konec - mezera - 1);
     }
 
     public static string? FileNameToNiceText(string fileName, string? lang = null)
@@ -80,11 +80,11 @@ internal class UtilsFiles01
 
     public static (string, string?) GetTextAndPrms(string text)
     {
-        int start1 = text.IndexOf('[');
+        int start = text.IndexOf('[');
 
-        if (start1 < 0) return (text.Trim(), null);
+        if (start < 0) return (text.Trim(), null);
 
-        return (text.Substring(0, start1).Trim(), text.Substring(start1).Trim());
+        return (text.Substring(0, start).Trim(), text.Substring(start).Trim());
     }
 
     public static (Microsoft.Maui.Controls.Label, string) CreateLabel(string textAndPrms, int fontSize, int number = 0)

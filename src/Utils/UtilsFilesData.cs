@@ -203,11 +203,11 @@ internal class UtilsFilesData
 
             MemoryStream? memoryStream;
 
-            using (MemoryStream memoryStream1 = new())
+            using (MemoryStream copyStream = new())
             {
-                using (Stream stream = entry.Open()) stream.CopyTo(memoryStream1);
+                using (Stream stream = entry.Open()) stream.CopyTo(copyStream);
                 // ToArray copies just the data written, not the whole internal buffer.
-                memoryStream = new MemoryStream(memoryStream1.ToArray());
+                memoryStream = new MemoryStream(copyStream.ToArray());
             }
 
             return memoryStream;

@@ -549,22 +549,22 @@ class UtilsFilesWork
     /// Directories come first, then files, each group sorted on its own; an empty or unreadable
     /// folder gives null, never an empty array.
     /// </summary>
-    public static string[]? GetAllDirsAndFiles(string localDir, EnTargetType taregtType = EnTargetType.All)
+    public static string[]? GetAllDirsAndFiles(string localDir, EnTargetType targetType = EnTargetType.All)
     {
         List<string>? list = new List<string>();
         try
         {
-            if (taregtType.HasFlag(EnTargetType.Dirs))
+            if (targetType.HasFlag(EnTargetType.Dirs))
             {
                 var dirs = Directory.GetDirectories(localDir).Select(item => Path.GetFileName(item)).ToArray();
                 Array.Sort(dirs);
                 list.AddRange(dirs);
             }
-            if (taregtType.HasFlag(EnTargetType.Files))
+            if (targetType.HasFlag(EnTargetType.Files))
             {
-                var dirs2 = Directory.GetFiles(localDir).Select(item => Path.GetFileName(item)).ToArray();
-                Array.Sort(dirs2);
-                list.AddRange(dirs2);
+                var files = Directory.GetFiles(localDir).Select(item => Path.GetFileName(item)).ToArray();
+                Array.Sort(files);
+                list.AddRange(files);
             }
         }
         catch

@@ -82,8 +82,8 @@ namespace AppThis.ModeGestures
                                 // The short name falls back to the full name when the value holds
                                 // no ';'. A later THEME line replaces the theme built so far.
                                 case "THEME":
-                                    string[] lines = hashValue.Split(';');
-                                    dataTheme = new DataTheme { Name = lines[0], NameShort = lines.Length > 1 ? lines[1] : lines[0] };
+                                    string[] values = hashValue.Split(';');
+                                    dataTheme = new DataTheme { Name = values[0], NameShort = values.Length > 1 ? values[1] : values[0] };
                                     dataTheme.TargetName = gest;
                                     continue;
                                 // A FILE line before any THEME line leaves dataTheme null, so Add
@@ -137,7 +137,7 @@ namespace AppThis.ModeGestures
             int posX = 0, posY = 0;
             double doubleX = 0, doubleY = 0;
             int column = 0, row = 0;
-            List<OneBlock> oneBlock=null;
+            List<OneBlock> gestureBlocks=null;
 
             // finally closes the target only when it was opened.
             if (UtilsFilesData.TargetOpen(
@@ -214,9 +214,9 @@ namespace AppThis.ModeGestures
                         }
                         // The name before the space is a comma-separated list of cells that make
                         // up one gesture; the value is the text it produces.
-                        oneBlock = new List<OneBlock>();
-                        string[] lines = name.Split(',');
-                        foreach (string item in lines)
+                        gestureBlocks = new List<OneBlock>();
+                        string[] cells = name.Split(',');
+                        foreach (string item in cells)
                         {
                             if (posType == EnFilePosType.Matrix)
                             {
@@ -245,29 +245,29 @@ namespace AppThis.ModeGestures
                             // Blocks are keyed by their centre point, so gestures that share a
                             // cell share one OneBlock and a click state set on it shows in every
                             // gesture that uses it.
-                            string blockIndent = "X" + posX.ToString() + "Y" + posY.ToString();
-                            OneBlock oneBlockSelecred = blocks.Find(item => item.Block == blockIndent);
-                            if (oneBlockSelecred == null)
+                            string blockIdent = "X" + posX.ToString() + "Y" + posY.ToString();
+                            OneBlock oneBlockSelected = blocks.Find(item => item.Block == blockIdent);
+                            if (oneBlockSelected == null)
                             {
-                                oneBlockSelecred = new OneBlock
+                                oneBlockSelected = new OneBlock
                                 {
                                     State = OneBlock.EnState.Normal,
-                                    Block = blockIndent
+                                    Block = blockIdent
                                 };
                                 
                                 // The rectangle is centred on the point, using the block size in
                                 // force when the block was first created.
-                                oneBlockSelecred.Rect.X = posX-blockWidth;
-                                oneBlockSelecred.Rect.Y = posY-blockHeight;
-                                oneBlockSelecred.Rect.Width = 2 * blockWidth;
-                                oneBlockSelecred.Rect.Height = 2 * blockHeight;
-                                blocks.Add(oneBlockSelecred);
+                                oneBlockSelected.Rect.X = posX-blockWidth;
+                                oneBlockSelected.Rect.Y = posY-blockHeight;
+                                oneBlockSelected.Rect.Width = 2 * blockWidth;
+                                oneBlockSelected.Rect.Height = 2 * blockHeight;
+                                blocks.Add(oneBlockSelected);
                             }
-                            oneBlock.Add(oneBlockSelecred);
+                            gestureBlocks.Add(oneBlockSelected);
                         }
                         // The key is a new list, so a repeated cell sequence adds a second entry
                         // rather than replacing the first.
-                        gestures[oneBlock] = value;
+                        gestures[gestureBlocks] = value;
                     }
                 }
                 finally

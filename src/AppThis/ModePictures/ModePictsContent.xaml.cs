@@ -57,10 +57,10 @@ public partial class ModePictsContent : ContentView
     {
         // ClassId on the tapped Label decides the command, not the name of the gesture recognizer.
         string s = ((Label)(sender)).ClassId;
-        MavigationOnTappetStr(s);
+        NavigationOnTappedStr(s);
     }
 
-    public void MavigationOnTappetStr(string strId)
+    public void NavigationOnTappedStr(string strId)
     {
         switch (strId)
         {

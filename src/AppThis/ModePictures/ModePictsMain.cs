@@ -37,7 +37,7 @@ namespace AppThis.ModePictures
                 if (modePictsContent is null)
                     return;
                 if (e.Direction == SwipeDirection.Left || e.Direction == SwipeDirection.Right)
-                    modePictsContent.MavigationOnTappetStr(e.Direction == SwipeDirection.Left ? "Next" : "Prev");
+                    modePictsContent.NavigationOnTappedStr(e.Direction == SwipeDirection.Left ? "Next" : "Prev");
             };
         }
 
@@ -178,7 +178,7 @@ namespace AppThis.ModePictures
             string[] lines = UtilsFilesData.TargetReadTxtLines(fileName);
             if (lines == null || lines.Length == 0) return null;
             string[] parts;
-            var (typeData, textTypeWeekPrms) = ("", "");
+            var (typeData, typeValue) = ("", "");
             DataGroup? newGroup = null;
             DataItemPict? newItem = null;
             Grid gridLayout = null;
@@ -194,11 +194,11 @@ namespace AppThis.ModePictures
 
                 if (item.StartsWith("#"))
                 {
-                    (typeData, textTypeWeekPrms) = UtilsFiles01.GetHashKeySpaceValue(item);
+                    (typeData, typeValue) = UtilsFiles01.GetHashKeySpaceValue(item);
                     switch (typeData)
                     {
                         case "GROUP":
-                            parts = textTypeWeekPrms.Split(';');
+                            parts = typeValue.Split(';');
                             newGroup = new DataGroup
                             {
                                 Name = parts[0],
@@ -208,7 +208,7 @@ namespace AppThis.ModePictures
                         case "TYPE":
                             // An unknown layout name makes Enum.Parse throw. That aborts the whole
                             // theme and is reported by the alert in ReadFiles.
-                            layType = Enum.Parse<EnLayoutType>(textTypeWeekPrms);
+                            layType = Enum.Parse<EnLayoutType>(typeValue);
                             switch(layType)
                             {
                                 case EnLayoutType.SINGLE:
@@ -243,7 +243,7 @@ namespace AppThis.ModePictures
                         case "ROWS":
                             // Rows are added on top of any already defined, so ROWS is meant to be
                             // given once per group.
-                            for (int i = 0; i < int.Parse(textTypeWeekPrms); i++)
+                            for (int i = 0; i < int.Parse(typeValue); i++)
                             {
                                 gridLayout.RowDefinitions.Add(new RowDefinition());
                             }
@@ -264,7 +264,7 @@ namespace AppThis.ModePictures
                             }
                             else
                             {
-                                for (int i = 0; i < int.Parse(textTypeWeekPrms); i++)
+                                for (int i = 0; i < int.Parse(typeValue); i++)
                                 {
                                     gridLayout.ColumnDefinitions.Add(new ColumnDefinition());
                                 }
@@ -307,7 +307,7 @@ namespace AppThis.ModePictures
                             });
                             break;
                         case "LABEL":
-                            var (label, _) = UtilsFiles01.CreateLabel(textTypeWeekPrms, GlobalSetup.Data.PictsFlowLabelSize);
+                            var (label, _) = UtilsFiles01.CreateLabel(typeValue, GlobalSetup.Data.PictsFlowLabelSize);
                             flowLayout.Children.Add(label);
                             break;
                         case "AREA":
@@ -348,7 +348,7 @@ namespace AppThis.ModePictures
                             break;
 
                         case "ROTATE":
-                            if (textTypeWeekPrms.ToUpper() == "YES") 
+                            if (typeValue.ToUpper() == "YES") 
                             {
                                 // ROTATE may come before the first picture, so a placeholder item
                                 // is made to carry the flag until line 349 copies it.
@@ -357,7 +357,7 @@ namespace AppThis.ModePictures
                             }
                             break;
                         case "BORDER":
-                            pictsWithBorder = (textTypeWeekPrms.ToUpper() == "YES");
+                            pictsWithBorder = (typeValue.ToUpper() == "YES");
                             break;
                     }
                 }

@@ -536,15 +536,15 @@ public partial class ModeSentsContent : ContentView
                         case Utils.UtilsThemeGroupItem.EnThemeGroupItems.Group:
                             // In group and theme lists the label ClassId carries the index to
                             // activate, so it must parse as an integer.
-                            int value = int.Parse(lblElm.ClassId);
+                            int groupIndex = int.Parse(lblElm.ClassId);
 
-                            ModeSentsMain.ThemeGroupItem.ThemeValues[ModeSentsMain.ThemeGroupItem.ThemeActive].groupActive = value;
+                            ModeSentsMain.ThemeGroupItem.ThemeValues[ModeSentsMain.ThemeGroupItem.ThemeActive].groupActive = groupIndex;
                             ShowThemeGroupItems(Utils.UtilsThemeGroupItem.EnSetAction.This);
                             break;
                         case Utils.UtilsThemeGroupItem.EnThemeGroupItems.Theme:
-                            int value1 = int.Parse(lblElm.ClassId);
+                            int themeIndex = int.Parse(lblElm.ClassId);
 
-                            ModeSentsMain.ThemeGroupItem.ThemeActive = value1;
+                            ModeSentsMain.ThemeGroupItem.ThemeActive = themeIndex;
                             ShowThemeGroupList(Utils.UtilsThemeGroupItem.EnThemeGroupItems.Group, true);
                             break;
                         default: break;

@@ -129,11 +129,11 @@ internal class ModeSentsMain
                                 switch (theKey)
                                 {
                                     case "THEME":
-                                        string[] values1 = theValue.Split(';');
+                                        string[] values = theValue.Split(';');
                                         // The value is "Name;Short". For example, "Jídlo;J" gives
                                         // Name "Jídlo" and NameShort "J". Without a semicolon,
                                         // both are the full value.
-                                        theme = new DataTheme() { Name = values1[0], NameShort = values1.Length > 1 ? values1[1] : values1[0] };
+                                        theme = new DataTheme() { Name = values[0], NameShort = values.Length > 1 ? values[1] : values[0] };
                                         theme.TargetName = name;
                                         break;
 

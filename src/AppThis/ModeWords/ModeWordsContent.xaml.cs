@@ -346,7 +346,7 @@ public partial class ModeWordsContent : ContentView
             }
 
 
-            int actColum0 = lastX, actRow0 = lastY;
+            int oldColum = lastX, oldRow = lastY;
             
             lastX = actColum;
             lastY = actRow;
@@ -357,11 +357,11 @@ public partial class ModeWordsContent : ContentView
                 viewLast = item;
             }
 
-            var item0 = grid.Children.Where(z => z is Label || z is Image).FirstOrDefault(item => Grid.GetRow((View)item) == actRow0 && Grid.GetColumn((View)item) == actColum0);
+            var itemOld = grid.Children.Where(z => z is Label || z is Image).FirstOrDefault(item => Grid.GetRow((View)item) == oldRow && Grid.GetColumn((View)item) == oldColum);
 
-            if (item0 != null)
+            if (itemOld != null)
             {
-                (item0 as View).BackgroundColor = Colors.Transparent;
+                (itemOld as View).BackgroundColor = Colors.Transparent;
             }
             
             

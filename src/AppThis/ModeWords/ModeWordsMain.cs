@@ -314,17 +314,17 @@ namespace AppThis.ModeWords
                                 // The header rule gets its own row, placed right after the header
                                 // row. It spans every column, separator columns included.
                                 gr.RowDefinitions.Add(new RowDefinition());
-                                var ve1 = new Microsoft.Maui.Controls.Shapes.Rectangle()
+                                var headerLine = new Microsoft.Maui.Controls.Shapes.Rectangle()
                                 {
                                     Fill = Brush.Black,
                                     Stroke = Brush.Black,
                                     StrokeThickness = 5,
                                     HeightRequest = GlobalSetup.Data.WordsHeaderLineWidth
                                 };
-                                gr.Children.Add(ve1);
-                                Grid.SetRow(ve1, gr.RowDefinitions.Count - 1);
-                                Grid.SetColumn(ve1, 0);
-                                Grid.SetColumnSpan(ve1, gr.ColumnDefinitions.Count);
+                                gr.Children.Add(headerLine);
+                                Grid.SetRow(headerLine, gr.RowDefinitions.Count - 1);
+                                Grid.SetColumn(headerLine, 0);
+                                Grid.SetColumnSpan(headerLine, gr.ColumnDefinitions.Count);
                             }
                             header = false;
 

@@ -218,18 +218,18 @@ namespace AppThis.ModeWrite
             TimerStop();
         }
         /// <summary>
-        /// Reuses the single keyDefaut instance, so each call overwrites the action, text and
+        /// Reuses the single keyDefault instance, so each call overwrites the action, text and
         /// colour set by the previous call.
         /// </summary>
         public async Task KeyboardActionDefault(EnKbdAction action, string textOut = null, Color colorOut = null)
         {
-            keyDefaut.Action.KeyAction = action;
-            keyDefaut.Action.TextOut = textOut;
-            keyDefaut.Action.TextColor = colorOut ?? Global.GlobalSetup.Data.WriteTextColor.Color;
+            keyDefault.Action.KeyAction = action;
+            keyDefault.Action.TextOut = textOut;
+            keyDefault.Action.TextColor = colorOut ?? Global.GlobalSetup.Data.WriteTextColor.Color;
 
-            await KeyboardAction(keyDefaut);
+            await KeyboardAction(keyDefault);
         }
-        KeyboardGridKey keyDefaut = new KeyboardGridKey() { Action = new() };
+        KeyboardGridKey keyDefault = new KeyboardGridKey() { Action = new() };
         public async Task KeyboardAction(KeyboardGridKey key, Color colorOut = null)
         {
             // With the default-colour setting on, the fixed colour overrides both the passed
@@ -397,10 +397,10 @@ namespace AppThis.ModeWrite
                                             RichTextBoxWork.Items.RemoveAt(loadIndex);
                                         foreach (var ch in abbreviationText)
                                         {
-                                            var keyInVese = ModeWriteMain.FindKeyboardKey(ch.ToString());
+                                            var keyOfChar = ModeWriteMain.FindKeyboardKey(ch.ToString());
                                             // Each inserted character takes the colour of the
                                             // matching key, or black when no key matches.
-                                            var rtb = RichTextBoxWork.CreateRTBItem(ch.ToString(), keyInVese == null ? Colors.Black : keyInVese.Action.TextColor);
+                                            var rtb = RichTextBoxWork.CreateRTBItem(ch.ToString(), keyOfChar == null ? Colors.Black : keyOfChar.Action.TextColor);
                                             // Characters with no known width are queued so the
                                             // drawer measures them before the next format.
                                             if (!RichTextBoxDraw.charsWidth.ContainsKey(rtb.Text))
@@ -622,11 +622,11 @@ namespace AppThis.ModeWrite
 
             if (find_item != null)
             {
-                var find_old2 = GetKeyFromActiveLayout(g, posKeyXstore, posKeyYstore);
-                if (find_old2 != null)
+                var find_old = GetKeyFromActiveLayout(g, posKeyXstore, posKeyYstore);
+                if (find_old != null)
                 {
-                    find_old2.Stroke = Brush.Black;
-                    find_old2.StrokeThickness = 2;
+                    find_old.Stroke = Brush.Black;
+                    find_old.StrokeThickness = 2;
                 }
 
                 if (find_item != null)

@@ -7,7 +7,7 @@ namespace XUtils.Controls;
 
 public partial class CtrlInCPSelectItem : ContentPage
 {
-    DataInOutUni01.DelOnSelect onChangedOld;
+    DataInOutUni01.DelOnSelect onSelectOld;
 
     public CtrlInCPSelectItem(DataInOutUni01 dataInOut)
     {
@@ -17,12 +17,12 @@ public partial class CtrlInCPSelectItem : ContentPage
 
         // The caller's handler is restored before it runs, so the wrapper fires once and then pops
         // this page, which therefore must be shown modally.
-        onChangedOld = dataInOut.OnSelect;
+        onSelectOld = dataInOut.OnSelect;
 
 
         vcluItems.dataInOut.OnSelect = async (data) =>
         {
-            dataInOut.OnSelect = onChangedOld;
+            dataInOut.OnSelect = onSelectOld;
 
             if (dataInOut.OnSelect != null)
             {

@@ -40,19 +40,19 @@ public partial class CtrlInCVPickerColor : ContentView
     public static readonly    BindableProperty    ColorProperty =    BindableProperty.Create( nameof( Color), typeof( Color), typeof( CtrlInCVPickerColor ),
                                                                                              propertyChanging: (bindable, oldValue, newValue) =>
                                                                                                                {
-                                                                                                                   var _ctrlInCVPickerColor = bindable as CtrlInCVPickerColor;
+                                                                                                                   var ctrl = bindable as CtrlInCVPickerColor;
                                                                                                                    // A null colour is ignored, so the swatch keeps
                                                                                                                    // showing the last colour while the property itself
                                                                                                                    // holds null.
                                                                                                                    if( newValue is not null )
-                                                                                                                      _ctrlInCVPickerColor.boxLocal.Color = (Color)newValue;
+                                                                                                                      ctrl.boxLocal.Color = (Color)newValue;
                                                                                                                },
                                                                                                                defaultValueCreator: bindable => ( bindable as CtrlInCVPickerColor ).boxLocal.Color = Colors.Black,
                                                                                                                defaultValue: Colors.Black, defaultBindingMode: BindingMode.TwoWay);
 
     private async void OnValueTapped(object sender, EventArgs args)
     {
-        var _itemSelected = new CtrlInCPSelectItem( new DataInOutUni01
+        var page = new CtrlInCPSelectItem( new DataInOutUni01
                                                     {
                                                         Text          = Text,
                                                         ItemsToSelect = Color,
@@ -69,7 +69,7 @@ public partial class CtrlInCVPickerColor : ContentView
                                                     } );
 
         // The result comes back through OnSelect, not through this await.
-        await Navigation.PushModalAsync( _itemSelected ) ;
+        await Navigation.PushModalAsync( page ) ;
     }
     /*
         **** Public ****

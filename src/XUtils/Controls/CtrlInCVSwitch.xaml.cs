@@ -36,12 +36,12 @@ public partial class CtrlInCVSwitch : ContentView
             BindingMode.TwoWay,
             propertyChanging: (bindable, oldValue, newValue) =>
             {
-                var tCtrlInCVSwitch = bindable as CtrlInCVSwitch;
+                var ctrl = bindable as CtrlInCVSwitch;
                 // A null value counts as off, so the switch and the embedded views always get a
                 // definite state.
                 newValue ??= false;
-                tCtrlInCVSwitch.switchLocal.IsToggled = (bool) newValue;
-                tCtrlInCVSwitch.SetVisibility((bool) newValue);
+                ctrl.switchLocal.IsToggled = (bool) newValue;
+                ctrl.SetVisibility((bool) newValue);
             },
             defaultValueCreator: (bindable) =>
             {
@@ -73,23 +73,23 @@ public partial class CtrlInCVSwitch : ContentView
             BindingMode.OneWay,
             propertyChanging: (bindable, oldValue, newValue) =>
             {
-                var tCtrlInCVSwitch = bindable as CtrlInCVSwitch;
-                tCtrlInCVSwitch.contentItems.Children.Clear();
+                var ctrl = bindable as CtrlInCVSwitch;
+                ctrl.contentItems.Children.Clear();
                 // Only an exact StackLayout is unpacked into its children; any other view,
                 // including types derived from it, is added as one item.
                 if (newValue?.GetType() == typeof(StackLayout))
                 {
                     foreach (View itemNew in (newValue as StackLayout).Children)
                     {
-                        tCtrlInCVSwitch.contentItems.Children.Add(itemNew);
+                        ctrl.contentItems.Children.Add(itemNew);
                     }
                 }
                 else if (newValue != null)
                 {
-                    tCtrlInCVSwitch.contentItems.Children.Add(newValue as View);
+                    ctrl.contentItems.Children.Add(newValue as View);
                 }
                 // Reapplies the current state so newly added views are shown or hidden at once.
-                tCtrlInCVSwitch.SetVisibility(tCtrlInCVSwitch.Value);
+                ctrl.SetVisibility(ctrl.Value);
             }
             );
 
@@ -120,12 +120,12 @@ public partial class CtrlInCVSwitch : ContentView
         {
             return;
         }
-        List<View> viewS = VisualTreeUtils01.FindVisualChildren<View>(contentItems, contentItems);
-        if (viewS == null || viewS.Count == 0)
+        List<View> views = VisualTreeUtils01.FindVisualChildren<View>(contentItems, contentItems);
+        if (views == null || views.Count == 0)
         {
             return;
         }
-        foreach (var itemView in viewS)
+        foreach (var itemView in views)
         {
             try
             {

@@ -107,7 +107,7 @@ public class DataInOutUni01
                 {
                     // https://learn.microsoft.com/en-us/dotnet/maui/user-interface/colors
 
-                    Color colTmp;
+                    Color color;
                     StringBuilder sb = new StringBuilder();
 
 
@@ -115,7 +115,7 @@ public class DataInOutUni01
                     {
                         if(field.IsPublic && field.IsStatic && field.FieldType == typeof(Color))
                         {
-                            var tmp = field.Name;
+                            var fieldName = field.Name;
 
                             //
                             // Rozdelime retezec tak, abychom vedeli jak je to slozene.
@@ -124,7 +124,7 @@ public class DataInOutUni01
                             // Inserts a space before each inner capital, e.g. "DarkSlateBlue"
                             // becomes "Dark Slate Blue".
                             int iChar = 0;
-                            foreach(char c in tmp)
+                            foreach(char c in fieldName)
                             {
                                 if(iChar  > 0 && char.IsUpper(c))
                                 {
@@ -134,15 +134,15 @@ public class DataInOutUni01
                                 iChar++;
                             }
 
-                            colTmp = (Color)field.GetValue(null);
+                            color = (Color)field.GetValue(null);
                             // Channels are 0..1 floats, scaled to 255 and truncated to hex, e.g.
                             // Red 0.5 gives 127.5, shown as 7F.
                             this.Items.Add(new DataShowItemUni01()
                             {
                                 ItemType = DataShowItemUni01.EnItemType.Color,
-                                Value       = colTmp,
+                                Value       = color,
                                 Name        = sb.ToString(),
-                                Description = $"RGB = {(int)(255*colTmp.Red):X2}-{(int)(255*colTmp.Green):X2}-{(int)(255*colTmp.Blue):X2}"
+                                Description = $"RGB = {(int)(255*color.Red):X2}-{(int)(255*color.Green):X2}-{(int)(255*color.Blue):X2}"
 
                             });
                         }
@@ -165,15 +165,15 @@ public class DataInOutUni01
                     // description attribute has Enable false.
                     if(item.ToString().StartsWith("_") == false)
                     {
-                        var tmp = Attributes.AttributesUtils.GetDescriptionAttribute(item);
+                        var description = Attributes.AttributesUtils.GetDescriptionAttribute(item);
 
-                        if (tmp == null || tmp.Enable==true)
+                        if (description == null || description.Enable==true)
                         {
                             Items.Add(new DataShowItemUni01()
                             {
                                 Value       = item,
-                                Name        = tmp != null ? tmp.Name : item.ToString(),
-                                Description = tmp != null ? tmp.Description : ""
+                                Name        = description != null ? description.Name : item.ToString(),
+                                Description = description != null ? description.Description : ""
 
                             });
                         }

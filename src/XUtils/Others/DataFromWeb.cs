@@ -24,7 +24,7 @@ namespace XUtils.Others
         }
         public static Boolean DownloadZipFromWebAndExtract( string zipFileName, String webLinkFile,
                                                             String dirDownload, String dirTarget,
-                                                            Boolean deteleZipFile = true)
+                                                            Boolean deleteZipFile = true)
         {
             try
             {
@@ -38,7 +38,7 @@ namespace XUtils.Others
 
                 ZipFile.ExtractToDirectory(Path.Combine(dirDownload, zipFileName), dirTarget );
 
-                if (deteleZipFile)
+                if (deleteZipFile)
                 {
                     // Deletion runs only after extraction has succeeded.
                     File.Delete(Path.Combine(dirDownload, zipFileName));

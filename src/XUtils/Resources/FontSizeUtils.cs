@@ -21,18 +21,18 @@ namespace XUtils.Resources
             Custom,
         }
 
-        public static void SetParams(EnumTextSize fontSizeEnum, Double fontSizeCustum = 0, Double buttonHeightTimes = 2.2f)
+        public static void SetParams(EnumTextSize fontSizeEnum, Double fontSizeCustom = 0, Double buttonHeightTimes = 2.2f)
         {
             // None (not set) leaves the text size unchanged. Custom skips the lookup and keeps
-            // fontSizeCustum.
+            // fontSizeCustom.
             if (fontSizeEnum == EnumTextSize.None)
-                fontSizeCustum = Double.MaxValue;
+                fontSizeCustom = Double.MaxValue;
             else if (fontSizeEnum != EnumTextSize.Custom)
             {
-                fontSizeCustum = Device.GetNamedSize((NamedSize)Enum.Parse(typeof(NamedSize), fontSizeEnum.ToString()),
+                fontSizeCustom = Device.GetNamedSize((NamedSize)Enum.Parse(typeof(NamedSize), fontSizeEnum.ToString()),
                                     typeof(Label));
             }
-            SetParams(fontSizeCustum, buttonHeightTimes);
+            SetParams(fontSizeCustom, buttonHeightTimes);
         }
         /// <summary>
         /// Double.MaxValue means leave that setting unchanged. For example, a fontSize of 14 gives

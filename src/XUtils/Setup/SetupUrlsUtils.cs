@@ -49,19 +49,19 @@ namespace XUtils.Setup
                 {
                     String[] strings = value.Split("||");
                     if (strings != null && strings.Length > 0)
-                        foreach (String string0 in strings)
+                        foreach (String entry in strings)
                         {
-                            String[] strings1 = string0.Split("|");
+                            String[] parts = entry.Split("|");
                             // Entries without exactly three parts are skipped. One with an
                             // unparsable bool is skipped by the catch.
-                            if (strings1.Length == 3)
+                            if (parts.Length == 3)
                                 try
                                 {
                                     Urls.Add(new SetupUrlItem()
                                     {
-                                        Url = strings1[0],
-                                        Name = strings1[1],
-                                        Enable = Boolean.Parse(strings1[2]),
+                                        Url = parts[0],
+                                        Name = parts[1],
+                                        Enable = Boolean.Parse(parts[2]),
                                     });
                                 }
                                 catch { }

@@ -16,7 +16,7 @@ internal class UsbBaseAnd {
     public static UsbManager? manager = null;
     private static UsbDevice? device = null;
     private static UsbDeviceConnection? connection = null;
-    private static SemaphoreSlim signalDonnectDone = null!;
+    private static SemaphoreSlim signalConnectDone = null!;
     static bool connected = false;
 
 
@@ -78,14 +78,14 @@ internal class UsbBaseAnd {
         //https://stackoverflow.com/questions/58622622/how-to-request-permission-for-usb-in-xamarin-android-without-checking-platformv2
         connected = false;
         // Starts at 0 with a maximum of 1; Connect2 releases it once per permission reply.
-        signalDonnectDone = new SemaphoreSlim(0, 1);
-        var permissonIntent = PendingIntent.GetBroadcast(Android.App.Application.Context, 0, new Intent(ACTION_USB_MY_PERMISSION), 0);
+        signalConnectDone = new SemaphoreSlim(0, 1);
+        var permissionIntent = PendingIntent.GetBroadcast(Android.App.Application.Context, 0, new Intent(ACTION_USB_MY_PERMISSION), 0);
         var filter = new IntentFilter(ACTION_USB_MY_PERMISSION);
         Android.App.Application.Context.RegisterReceiver(receiver, filter);
-        manager.RequestPermission(device, permissonIntent);
+        manager.RequestPermission(device, permissionIntent);
 
         //tady to počká, takto probuzeno z BroadcastReceiveru, resp. z Connect2
-        if (await signalDonnectDone.WaitAsync(TimeSpan.FromSeconds(30)) == false) done = CommunConsts.EnDone.AppErr;
+        if (await signalConnectDone.WaitAsync(TimeSpan.FromSeconds(30)) == false) done = CommunConsts.EnDone.AppErr;
         // A timeout or a refused or failed open both give AppErr.
         if (connected == false) done = CommunConsts.EnDone.AppErr;
         return (done, null, device, connection!);
@@ -120,7 +120,7 @@ internal class UsbBaseAnd {
             connection = manager.OpenDevice(device);
             if (connection != null) connected = true;
         }
-        signalDonnectDone.Release();
+        signalConnectDone.Release();
     }
 
     public static CommunConsts.EnDone DisConnect() {
