@@ -189,7 +189,7 @@ namespace MujDruhyHlas
           if (b.Data.KeyChar < ' ') return;
 
           var keyStrIn = b.Data.KeyChar.ToString();
-          AppThis.ModeWrite.KeyboardGridKey? keyClass = null; ;
+          AppThis.ModeWrite.KeyboardGridKey? keyClass = null;
           if (AppThis.Global.GlobalSetup.Data.WriteTextUpperFromKbd)
           {
             keyClass = AppThis.ModeWrite.ModeWriteMain.FindKeyboardKey(keyStrIn, AppThis.ModeWrite.ModeWriteMain.kbdLayoutAct);
@@ -437,7 +437,7 @@ namespace MujDruhyHlas
     #region HeaderModeOnTapped
     void HeaderModeOnTapped(object? sender, TappedEventArgs e)
     {
-      var mode = (AppThis.Global.GlobalConsts.EnMode)Enum.Parse<AppThis.Global.GlobalConsts.EnMode>(((VisualElement)sender).ClassId);
+      var mode = Enum.Parse<AppThis.Global.GlobalConsts.EnMode>(((VisualElement)sender).ClassId);
       SetMode(mode);
     }
     #endregion "HeaderModeOnTapped"
@@ -490,7 +490,7 @@ namespace MujDruhyHlas
       if (mode.HasFlag(AppThis.Global.GlobalConsts.EnMode.ReDraw))
       {
         modeOut = AppThis.Global.GlobalConsts.EnMode.None;
-        mode -= 16;
+        mode -= AppThis.Global.GlobalConsts.EnMode.ReDraw;
       }
       if (mode <= AppThis.Global.GlobalConsts.EnMode.Draw)
       {
@@ -606,7 +606,7 @@ namespace MujDruhyHlas
           AppThis.Global.GlobalSetup.Data.ExtControlVrtNextPeriod > 0 &&
           timer != null)
         timer.Start();
-      lHeaderOverInfo.FormattedText.Spans[0].Text = lHeaderOverInfo.FormattedText.Spans[1].Text = lHeaderOverInfo.FormattedText.Spans[2].Text = lHeaderOverInfo.FormattedText.Spans[3].Text = lHeaderOverInfo.FormattedText.Spans[4].Text = String.Empty; ;
+      lHeaderOverInfo.FormattedText.Spans[0].Text = lHeaderOverInfo.FormattedText.Spans[1].Text = lHeaderOverInfo.FormattedText.Spans[2].Text = lHeaderOverInfo.FormattedText.Spans[3].Text = lHeaderOverInfo.FormattedText.Spans[4].Text = String.Empty;
       gHeaderOverInfo.IsVisible = gBlocked.IsVisible = false;
       headerAction = EnHeaderActionType.None;
     }
@@ -690,7 +690,7 @@ namespace MujDruhyHlas
             mePlay.Stop();
           break;
       }
-      lHeaderOverInfo.FormattedText.Spans[0].Text = lHeaderOverInfo.FormattedText.Spans[1].Text = lHeaderOverInfo.FormattedText.Spans[2].Text = lHeaderOverInfo.FormattedText.Spans[3].Text = lHeaderOverInfo.FormattedText.Spans[4].Text = String.Empty; ;
+      lHeaderOverInfo.FormattedText.Spans[0].Text = lHeaderOverInfo.FormattedText.Spans[1].Text = lHeaderOverInfo.FormattedText.Spans[2].Text = lHeaderOverInfo.FormattedText.Spans[3].Text = lHeaderOverInfo.FormattedText.Spans[4].Text = String.Empty;
       gHeaderOverInfo.IsVisible = gBlocked.IsVisible = mePlay.IsVisible = false;
       if (AppThis.Global.GlobalSetup.Data.ExtControlType.HasFlag(AppThis.Global.GlobalConsts.EnExtControlType._ExtDev) &&
           AppThis.Global.GlobalSetup.Data.ExtControlVrtNextPeriod > 0 &&

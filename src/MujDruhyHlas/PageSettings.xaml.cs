@@ -12,7 +12,6 @@ using XUtils.Setup;
 using static XUtils.Security.SecurityUtils;
 using XUtils.XPlatform;
 using static Utils.UtilsFilesWork;
-using Utils;
 using XUtils.Commun.USBHID;
 
 namespace MujDruhyHlas;

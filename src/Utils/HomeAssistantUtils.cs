@@ -37,7 +37,7 @@ internal class HomeAssistantUtils
 
             return setup != null;
         }
-        catch (Exception ex)
+        catch (Exception)
         {
             return false;
         }
@@ -92,11 +92,11 @@ internal class HomeAssistantUtils
             var content = new StringContent(System.Text.Json.JsonSerializer.Serialize(new { entity_id = "automation." + value }), System.Text.Encoding.UTF8, "application/json");
             var response = await httpClient.PostAsync(url, content);
 
-            string jpkt = await response.Content.ReadAsStringAsync();
+            await response.Content.ReadAsStringAsync();
 
             return true;
         }
-        catch (Exception ex)
+        catch (Exception)
         {
             return false;
         }

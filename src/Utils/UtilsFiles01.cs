@@ -133,7 +133,7 @@ internal class UtilsFiles01
     {
         (string text, string? prms) = GetTextAndPrms(textAndPrms);
 
-        Microsoft.Maui.Graphics.Color backColor = Microsoft.Maui.Graphics.Colors.Transparent; ;
+        Microsoft.Maui.Graphics.Color backColor = Microsoft.Maui.Graphics.Colors.Transparent;
 
         if (!string.IsNullOrWhiteSpace(prms))
         {
@@ -171,7 +171,7 @@ internal class UtilsFiles01
     /// not contain "=".
     /// </summary>
     public static Regex regexPairItemEqualItem = new Regex(@"[\[](?<key>[^=]+)[=](?<value>[^\]]+)[\]]");
-    public static Regex regexRectAndText = new Regex(@"(?<val1>[0-9]+)[,](?<val2>[0-9]+)[-](?<val3>[0-9]+)[,](?<val4>[0-9]+)");
+    public static Regex regexRectAndText = new Regex(@"(?<left>[0-9]+)[,](?<top>[0-9]+)[-](?<right>[0-9]+)[,](?<bottom>[0-9]+)");
 
     public static ColorTypeConverter colorConverter = new ColorTypeConverter();
 }

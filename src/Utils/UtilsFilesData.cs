@@ -57,12 +57,10 @@ internal class UtilsFilesData
             ZipArchiveEntry? xmlEntry = openZip.Entries.FirstOrDefault(item => item.FullName == zipFileName + "/" + targetName);
             if (xmlEntry != null)
             {
-                T? res;
                 using (Stream sr = xmlEntry.Open())
                 {
-                    res = XmlSerialization03.XmlStreamToClass<T>(sr);
+                    return XmlSerialization03.XmlStreamToClass<T>(sr);
                 }
-                return res;
             }
         }
 
@@ -139,21 +137,17 @@ internal class UtilsFilesData
 
             if (entry == null) return null;
 
-            Microsoft.Maui.Controls.Image img;
-
             using (MemoryStream memoryStream = new())
             {
                 using (Stream stream = entry.Open()) stream.CopyTo(memoryStream);
 
-                img = new()
+                return new Microsoft.Maui.Controls.Image()
                 {
                     Source = Microsoft.Maui.Controls.ImageSource.FromStream(() => new MemoryStream(memoryStream.ToArray())),
                     HorizontalOptions = Microsoft.Maui.Controls.LayoutOptions.FillAndExpand,
                     VerticalOptions = Microsoft.Maui.Controls.LayoutOptions.FillAndExpand
                 };
             }
-
-            return img;
         }
 
         return null;
@@ -173,15 +167,11 @@ internal class UtilsFilesData
 
             if (entry == null) return null;
 
-            Microsoft.Maui.Controls.ImageSource? imgSrc;
-
             using (MemoryStream memoryStream = new())
             {
                 using (Stream stream = entry.Open()) stream.CopyTo(memoryStream);
-                imgSrc = Microsoft.Maui.Controls.ImageSource.FromStream(() => new MemoryStream(memoryStream.ToArray()));
+                return Microsoft.Maui.Controls.ImageSource.FromStream(() => new MemoryStream(memoryStream.ToArray()));
             }
-
-            return imgSrc;
         }
 
         return null;
@@ -201,16 +191,12 @@ internal class UtilsFilesData
 
             if (entry == null) return null;
 
-            MemoryStream? memoryStream;
-
             using (MemoryStream copyStream = new())
             {
                 using (Stream stream = entry.Open()) stream.CopyTo(copyStream);
                 // ToArray copies just the data written, not the whole internal buffer.
-                memoryStream = new MemoryStream(copyStream.ToArray());
+                return new MemoryStream(copyStream.ToArray());
             }
-
-            return memoryStream;
         }
 
         return null;

@@ -45,8 +45,7 @@ namespace AppThis.Global
 
             public static int MediaColorToInt32(Microsoft.Maui.Graphics.Color color, Microsoft.Maui.Graphics.Color colorDef)
             {
-                // The object cast forces a plain reference null test.
-                if ((object)color == null)
+                if (color == null)
                     color = colorDef;
                 return (byte)(color.Alpha * 255) << 24 | (byte)(color.Red * 255) << 16 | (byte)(color.Green * 255) << 8 | (byte)(color.Blue * 255);
             }

@@ -21,7 +21,7 @@ internal class ModeDrawCanvas : IDrawable
         // changed.
         lock (Segments)
         {
-            canvas.StrokeSize = (float)AppThis.Global.GlobalSetup.Data.DrawLineWidth;
+            canvas.StrokeSize = AppThis.Global.GlobalSetup.Data.DrawLineWidth;
             foreach (SegmentDraw segment in Segments)
             {
                 canvas.StrokeColor = segment.DrawColor;

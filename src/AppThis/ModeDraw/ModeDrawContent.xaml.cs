@@ -62,6 +62,6 @@ public partial class ModeDrawContent : ContentView
         rDrawRed.Margin = new Thickness(((ModeDrawCanvas)gvDraw.Drawable).ColorIndex == 0 ? AppThis.Global.GlobalSetup.Data.DrawColorActBorder : AppThis.Global.GlobalSetup.Data.DrawColorNonActBorder);
         rDrawGreen.Margin = new Thickness(((ModeDrawCanvas)gvDraw.Drawable).ColorIndex == 1 ? AppThis.Global.GlobalSetup.Data.DrawColorActBorder : AppThis.Global.GlobalSetup.Data.DrawColorNonActBorder);
         rDrawBlue.Margin = new Thickness(((ModeDrawCanvas)gvDraw.Drawable).ColorIndex == 2 ? AppThis.Global.GlobalSetup.Data.DrawColorActBorder : AppThis.Global.GlobalSetup.Data.DrawColorNonActBorder);
-        rDrawBlac.Margin = new Thickness(((ModeDrawCanvas)gvDraw.Drawable).ColorIndex == 3 ? AppThis.Global.GlobalSetup.Data.DrawColorActBorder : AppThis.Global.GlobalSetup.Data.DrawColorNonActBorder);
+        rDrawBlack.Margin = new Thickness(((ModeDrawCanvas)gvDraw.Drawable).ColorIndex == 3 ? AppThis.Global.GlobalSetup.Data.DrawColorActBorder : AppThis.Global.GlobalSetup.Data.DrawColorNonActBorder);
     }
 }

@@ -223,7 +223,7 @@ namespace AppThis.ModeGestures
                                 // Matrix cell "B3" gives column 1 and row 2, both zero-based, and
                                 // is then moved to the cell centre. For a picture 1000 wide with 5
                                 // columns, X is 200 * 1.5 = 300.
-                                posX = (int)item[0] - 65;
+                                posX = item[0] - 'A';
                                 posY = int.Parse(item.Substring(1)) - 1;
                                 posX = (int)((double)pictureWidth / column * (posX + 0.5f));
                                 posY = (int)((double)pictureHeight / row * (posY + 0.5f));

@@ -56,8 +56,7 @@ public partial class ModePictsContent : ContentView
     private void NavigationOnTapped(object sender, TappedEventArgs e)
     {
         // ClassId on the tapped Label decides the command, not the name of the gesture recognizer.
-        string s = ((Label)(sender)).ClassId;
-        NavigationOnTappedStr(s);
+        NavigationOnTappedStr(((Label)sender).ClassId);
     }
 
     public void NavigationOnTappedStr(string strId)

@@ -320,15 +320,11 @@ namespace AppThis.ModePictures
                                 Match match = UtilsFiles01.regexRectAndText.Match(coord[0]);
                                 if (match.Success)
                                 {
-                                    string val1 = match.Groups["val1"].Value;
-                                    string val2 = match.Groups["val2"].Value;
-                                    string val3 = match.Groups["val3"].Value;
-                                    string val4 = match.Groups["val4"].Value;
                                     newArea = new DataItemPictArea();
-                                    newArea.rect.Left = int.Parse(val1);
-                                    newArea.rect.Top = int.Parse(val2);
-                                    newArea.rect.Right = int.Parse(val3);
-                                    newArea.rect.Bottom = int.Parse(val4);
+                                    newArea.rect.Left = int.Parse(match.Groups["left"].Value);
+                                    newArea.rect.Top = int.Parse(match.Groups["top"].Value);
+                                    newArea.rect.Right = int.Parse(match.Groups["right"].Value);
+                                    newArea.rect.Bottom = int.Parse(match.Groups["bottom"].Value);
                                     // AREA lines attach to the most recently created picture, so
                                     // they must follow that picture's line.
                                     if (newItem.areas is null)
@@ -351,7 +347,7 @@ namespace AppThis.ModePictures
                             if (typeValue.ToUpper() == "YES") 
                             {
                                 // ROTATE may come before the first picture, so a placeholder item
-                                // is made to carry the flag until line 349 copies it.
+                                // is made to carry the flag until the next picture's item copies it.
                                 if (newItem == null) newItem = new DataItemPict();
                                 newItem.Rotate = true;
                             }

@@ -34,7 +34,7 @@ internal class ModeSentsMain
 
     static ModeSentsMain()
     {
-        lblGestureRecognizer.Tapped += new EventHandler<TappedEventArgs>(async (s, e) => { await ItemProces((Label)s!); });
+        lblGestureRecognizer.Tapped += async (s, e) => { await ItemProces((Label)s!); };
     }
 
     public static async Task ItemProces(Label label)

@@ -142,8 +142,7 @@ public partial class ModeWordsContent : ContentView
             return;
         }
 
-        var res = ModeWordsMain.ThemeGroupItem.SetThemeGroupActive(action);
-        if (res)
+        if (ModeWordsMain.ThemeGroupItem.SetThemeGroupActive(action))
         {
             gWordsData.Children.Clear();
             int activeGroup = ModeWordsMain.ThemeGroupItem.ThemeValues[ModeWordsMain.ThemeGroupItem.ThemeActive].groupActive;
@@ -193,8 +192,7 @@ public partial class ModeWordsContent : ContentView
         View item = null;
         ScrollToPosition spos = ScrollToPosition.MakeVisible;
 
-        EnShowItemPos et = posType & EnShowItemPos.MaskBase;
-        switch (et)
+        switch (posType & EnShowItemPos.MaskBase)
         {
             case EnShowItemPos.First:
                 number = 0;
@@ -367,7 +365,7 @@ public partial class ModeWordsContent : ContentView
             
             if (item != null)
             {
-                (item as View).BackgroundColor = Color.FromRgb(180, 250, 180);
+                item.BackgroundColor = Color.FromRgb(180, 250, 180);
                 sv.ScrollToAsync(item, ScrollToPosition.Center, false);
 
             }

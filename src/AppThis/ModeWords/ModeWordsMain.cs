@@ -152,7 +152,7 @@ namespace AppThis.ModeWords
                         dataTheme = null;
                     }
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                     await App.Current.MainPage.DisplayAlert("!!! Načítání dat !!!", "Chyba při načítání souboru :\n'" + targetName + "'\nŘádek: " + lineMain + "\nData: " + lineWords, "OK");
                 }
@@ -190,9 +190,9 @@ namespace AppThis.ModeWords
             string? line = null;
             try
             {
-                foreach (string line1 in lines)
+                foreach (string lineRead in lines)
                 {
-                    line = line1;
+                    line = lineRead;
                     if (line.StartsWith("!"))
                     { continue; }
 
@@ -356,7 +356,7 @@ namespace AppThis.ModeWords
                     }
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 // On failure the group is dropped and the failing line is returned, so the caller
                 // can put it in its error alert.

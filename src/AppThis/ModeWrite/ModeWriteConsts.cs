@@ -16,36 +16,36 @@ namespace AppThis.ModeWrite
             /// The hex values match the decimal sums in the comments: 0x0101 is 257, 0x0097 is 151
             /// and 0x02c9 is 713.
             /// </summary>
-            Text = (ushort)0x0101, // (256+1)
-            Shift = (ushort)0x0102,
-            Enter = (ushort)0x0103,
+            Text = 0x0101, // (256+1)
+            Shift = 0x0102,
+            Enter = 0x0103,
 
-            CursorBack = (ushort)0x010b, // (256+11)
-            CursorNext = (ushort)0x010c,
-            CursorUp = (ushort)0x010d,
-            CursorDown = (ushort)0x010e,
+            CursorBack = 0x010b, // (256+11)
+            CursorNext = 0x010c,
+            CursorUp = 0x010d,
+            CursorDown = 0x010e,
 
-            CursorHome = (ushort)0x0115, // (256+21)
-            CursorEnd = (ushort)0x0116,
+            CursorHome = 0x0115, // (256+21)
+            CursorEnd = 0x0116,
 
-            ClearLast = (ushort)0x011f, // (256+31)
-            ClearAll = (ushort)0x0120,
+            ClearLast = 0x011f, // (256+31)
+            ClearAll = 0x0120,
 
-            Abbreviation = (ushort)0x0133, // (256+51)
+            Abbreviation = 0x0133, // (256+51)
 
-            Speek = (ushort)0x0097, // (128+23)
-            ClipBoard = (ushort)0x0098, // (128+24)
-            Exit = (ushort)0x0099, // (128+25)
+            Speek = 0x0097, // (128+23)
+            ClipBoard = 0x0098, // (128+24)
+            Exit = 0x0099, // (128+25)
 
-            KeyboardLayoutA = (ushort)0x02c9, // (512+201)
-            KeyboardLayoutB = (ushort)0x02ca, // (512+202)
-            KeyboardLayoutC = (ushort)0x02cb, // (512+203)
-            KeyboardLayoutD = (ushort)0x02cc, // (512+204)
-            KeyboardLayoutE = (ushort)0x02cd, // (512+205)
-            KeyboardLayoutNext = (ushort)0x02ce, // (512+206)
+            KeyboardLayoutA = 0x02c9, // (512+201)
+            KeyboardLayoutB = 0x02ca, // (512+202)
+            KeyboardLayoutC = 0x02cb, // (512+203)
+            KeyboardLayoutD = 0x02cc, // (512+204)
+            KeyboardLayoutE = 0x02cd, // (512+205)
+            KeyboardLayoutNext = 0x02ce, // (512+206)
 
-            MaskGui = (ushort)0x100, // 256
-            MaskLayout = (ushort)0x200, // 512
+            MaskGui = 0x100, // 256
+            MaskLayout = 0x200, // 512
         }
 
         /// <summary>

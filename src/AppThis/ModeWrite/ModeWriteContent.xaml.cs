@@ -162,8 +162,6 @@ namespace AppThis.ModeWrite
 
         void OnStartInteraction(object sender, TouchEventArgs e)
         {
-            var scale = Scale;
-
             // Each touch-down first drops any selection and puts the cursor at the touch point;
             // the long-press timer then widens the selection from there.
             touchType = EnTouchType.Wait;
@@ -191,18 +189,12 @@ namespace AppThis.ModeWrite
                     if (point.Y - firstPoint.Y > 0)
                     {
                         var cursor = ((RichTextBoxDraw)gvWriteText.Drawable).GetCursorPos();
-                        var cursorPos1 = cursor.x;
-                        var cursorPos2 = cursor.y;
-                        cursorPos2 -= (RichTextBoxDraw.vyskaRadku + Global.GlobalSetup.Data.WriteTextRowAddSpace);
-                        ((RichTextBoxDraw)gvWriteText.Drawable).SetCursorFromPoint(cursorPos1, cursorPos2);
+                        ((RichTextBoxDraw)gvWriteText.Drawable).SetCursorFromPoint(cursor.x, cursor.y - (RichTextBoxDraw.vyskaRadku + Global.GlobalSetup.Data.WriteTextRowAddSpace));
                     }
                     else
                     {
                         var cursor = ((RichTextBoxDraw)gvWriteText.Drawable).GetCursorPos();
-                        var cursorPos1 = cursor.x;
-                        var cursorPos2 = cursor.y;
-                        cursorPos2 += (RichTextBoxDraw.vyskaRadku + Global.GlobalSetup.Data.WriteTextRowAddSpace);
-                        ((RichTextBoxDraw)gvWriteText.Drawable).SetCursorFromPoint(cursorPos1, cursorPos2);
+                        ((RichTextBoxDraw)gvWriteText.Drawable).SetCursorFromPoint(cursor.x, cursor.y + (RichTextBoxDraw.vyskaRadku + Global.GlobalSetup.Data.WriteTextRowAddSpace));
                     }
 
                     // The reference point moves with each step, so a long drag moves the cursor
@@ -264,10 +256,7 @@ namespace AppThis.ModeWrite
                     if (!shiftYes && key.Action.KeyAction == EnKbdAction.CursorUp)
                     {
                         var cursor = ((RichTextBoxDraw)gvWriteText.Drawable).GetCursorPos();
-                        var cursorPos1 = cursor.x;
-                        var cursorPos2 = cursor.y;
-                        cursorPos2 -= (RichTextBoxDraw.vyskaRadku + Global.GlobalSetup.Data.WriteTextRowAddSpace);
-                        ((RichTextBoxDraw)gvWriteText.Drawable).SetCursorFromPoint(cursorPos1, cursorPos2);
+                        ((RichTextBoxDraw)gvWriteText.Drawable).SetCursorFromPoint(cursor.x, cursor.y - (RichTextBoxDraw.vyskaRadku + Global.GlobalSetup.Data.WriteTextRowAddSpace));
                     }
                     else
                     {
@@ -289,10 +278,7 @@ namespace AppThis.ModeWrite
                     if (!shiftYes && key.Action.KeyAction == EnKbdAction.CursorDown)
                     {
                         var cursor = ((RichTextBoxDraw)gvWriteText.Drawable).GetCursorPos();
-                        var cursorPos1 = cursor.x;
-                        var cursorPos2 = cursor.y;
-                        cursorPos2 += (RichTextBoxDraw.vyskaRadku + Global.GlobalSetup.Data.WriteTextRowAddSpace);
-                        ((RichTextBoxDraw)gvWriteText.Drawable).SetCursorFromPoint(cursorPos1, cursorPos2);
+                        ((RichTextBoxDraw)gvWriteText.Drawable).SetCursorFromPoint(cursor.x, cursor.y + (RichTextBoxDraw.vyskaRadku + Global.GlobalSetup.Data.WriteTextRowAddSpace));
                     }
                     else
                     {
@@ -449,9 +435,9 @@ namespace AppThis.ModeWrite
         {
             var firstPoint = e.Touches.FirstOrDefault();
             // Finds the key under the touch in the visible layout and passes it on as a key hit.
-            Border b = (from g1 in ((Grid)gWriteKeys.Children.FirstOrDefault(item => ((Grid)item).IsVisible)).Children
-                        where g1.Frame.Contains((Point)firstPoint)
-                        select (Border)g1).FirstOrDefault();
+            Border b = (from child in ((Grid)gWriteKeys.Children.FirstOrDefault(item => ((Grid)item).IsVisible)).Children
+                        where child.Frame.Contains((Point)firstPoint)
+                        select (Border)child).FirstOrDefault();
             if (b != null)
                 ModeWriteMain.KeyHit(b);
         }

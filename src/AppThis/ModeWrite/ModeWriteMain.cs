@@ -34,7 +34,7 @@ namespace AppThis.ModeWrite
         {
             // ClassId is "layoutName|keyIndex", as CreateLayout sets it; the index is parsed as a
             // byte, so it must stay within 0..255.
-            string[] data = ((VisualElement)v).ClassId.Split('|');
+            string[] data = v.ClassId.Split('|');
             KeyboardGrid kbdGrid = kbdLayouts[data[0]];
             KeyboardGridKey key = kbdGrid.Keys[byte.Parse(data[1])];
             // Layout action names equal the dictionary keys built in LoadKeyboard
@@ -99,7 +99,7 @@ namespace AppThis.ModeWrite
                 for (int i = 0; i < 5; i++)
                 {
                     char c = (char)('A' + i);
-                    string kbdLayoutName = $"KeyboardLayout" + c;
+                    string kbdLayoutName = "KeyboardLayout" + c;
                     keyboardLayout = Utils.UtilsFilesData.TargetReadXmlToClass<KeyboardGrid>(kbdLayoutName + ".xml");
                     if (keyboardLayout != null)
                     {
@@ -157,7 +157,7 @@ namespace AppThis.ModeWrite
                 else if (keyboardLayoutKey.Design.KeyType.HasFlag(KeyboardGridKey.KeyDesignPrms.EnKeyType.Text))
                 {
                     element = new Microsoft.Maui.Controls.Label() { Text = keyboardLayoutKey.Design.TextShow, FontAttributes = Microsoft.Maui.Controls.FontAttributes.Bold, HorizontalOptions = LayoutOptions.FillAndExpand, VerticalOptions = LayoutOptions.FillAndExpand, HorizontalTextAlignment = TextAlignment.Center, VerticalTextAlignment = TextAlignment.Center };
-                    ((Microsoft.Maui.Controls.Label)element).SetDynamicResource(Microsoft.Maui.Controls.Label.FontSizeProperty, "KeyboardKeySizeValue");
+                    element.SetDynamicResource(Microsoft.Maui.Controls.Label.FontSizeProperty, "KeyboardKeySizeValue");
                 }
                 if (element != null)
                 {
@@ -192,7 +192,6 @@ namespace AppThis.ModeWrite
 
         public static void ChangedLayoutName(string? kbdLayoutName)
         {
-            string kbdLayoutNewName;
             //+++ nacteni instrukce pro navigaci +++
             if (kbdLayoutName == null) kbdLayoutName = ModeWriteConsts.EnKbdAction.KeyboardLayoutA.ToString();
             // Next depends on kbdLayoutAct already being set; Enum.Parse on a null name throws.
@@ -203,8 +202,7 @@ namespace AppThis.ModeWrite
                 // loaded, the cycle wraps back to A.
                 key++;
                 if (!kbdLayouts.Keys.Contains(key.ToString())) key = ModeWriteConsts.EnKbdAction.KeyboardLayoutA;
-                kbdLayoutNewName = key.ToString();
-                kbdLayoutName = kbdLayoutNewName;
+                kbdLayoutName = key.ToString();
             }
 
             //+++ najedem na cilovy layout a vsechny ostatni skryji +++

@@ -185,14 +185,13 @@ public partial class CtrlInCVStepper : ContentView
 
 	void OnStepperValueChanged(object sender, ValueChangedEventArgs e)
 	{
-		double vD = 0.0;
 		switch (ValueType)
 		{
 			case EnType.Value:
 			case EnType.Index:
 				// Assigning Value runs its propertyChanging handler, which also refreshes the
 				// label through ShowValue.
-				vD = Value = ((Stepper)sender).Value;
+				Value = ((Stepper)sender).Value;
 				break;
 			case EnType.Array:
 				// The stepper value is an index here; it is truncated to an int and then written
@@ -201,8 +200,8 @@ public partial class CtrlInCVStepper : ContentView
 				if (i < stepperLocal.Minimum) stepperLocal.Value = stepperLocal.Minimum;
 				else if (i > stepperLocal.Maximum) stepperLocal.Value = stepperLocal.Maximum;
 				else stepperLocal.Value = i;
-				if (Values is List<int>) vD = Value = ((List<int>)Values)[i];
-				if (Values is List<double>) vD = Value = ((List<double>)Values)[i];
+				if (Values is List<int>) Value = ((List<int>)Values)[i];
+				if (Values is List<double>) Value = ((List<double>)Values)[i];
 				break;
 		}
 		// Listeners get no event args; they read Value from the control.

@@ -47,7 +47,7 @@ namespace XUtils.Xml
             public static Color AsciiHexToColor(String color)
             {
                 // Parsing throws on null or non-hex text, so the Value setter throws too.
-                UInt32 clr = UInt32.Parse((String)color, NumberStyles.AllowHexSpecifier);
+                UInt32 clr = UInt32.Parse(color, NumberStyles.AllowHexSpecifier);
                 return Color.FromRgba((Byte)(clr >> 16),
                         (Byte)(clr >> 8), (Byte)clr, (Byte)(clr >> 24));
             }

@@ -2,11 +2,7 @@ namespace XUtils.Commun.USBHID;
 internal class USBHIDMain {
 
     public static async Task<(CommunConsts.EnDone, string?, List<USBHIDInfo>?)> GetAll() {
-        CommunConsts.EnDone done = CommunConsts.EnDone.None;
-        string? errLine = null;
-        List<USBHIDInfo>? devices = null;
-        (done, errLine, devices) = await UsbHidDevAnd.GetAll();
-        return (done, errLine, devices);
+        return await UsbHidDevAnd.GetAll();
     }
 
     public static async Task<(CommunConsts.EnDone, string?, UsbHidDevBase dev)> OpenDevice(string devStr, USBHIDInfo devInfo) {

@@ -116,7 +116,6 @@ internal class UsbBaseAnd {
     /// </summary>
     public static void Connect2(bool done) {
         if (done == true && manager!.HasPermission(device)) {
-            var serial = device!.SerialNumber;
             connection = manager.OpenDevice(device);
             if (connection != null) connected = true;
         }
