@@ -144,7 +144,7 @@ public partial class PageSettings : ContentPage
         await Application.Current.MainPage.Navigation.PushAsync(pageListToSelect);
     }
 
-    private async void ControlOnTaped(object sender, TappedEventArgs e)
+    private async void ControlOnTapped(object sender, TappedEventArgs e)
     {
         await Application.Current.MainPage.Navigation.PopAsync();
     }

@@ -531,7 +531,7 @@ public partial class ModeSentsContent : ContentView
                     switch (ModeSentsMain.typZobrazeni)
                     {
                         case Utils.UtilsThemeGroupItem.EnThemeGroupItems.Items:
-                            await ModeSentsMain.ItemProces(lblElm);
+                            await ModeSentsMain.ItemProcess(lblElm);
                             break;
                         case Utils.UtilsThemeGroupItem.EnThemeGroupItems.Group:
                             // In group and theme lists the label ClassId carries the index to

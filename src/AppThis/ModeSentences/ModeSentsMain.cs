@@ -34,10 +34,10 @@ internal class ModeSentsMain
 
     static ModeSentsMain()
     {
-        lblGestureRecognizer.Tapped += async (s, e) => { await ItemProces((Label)s!); };
+        lblGestureRecognizer.Tapped += async (s, e) => { await ItemProcess((Label)s!); };
     }
 
-    public static async Task ItemProces(Label label)
+    public static async Task ItemProcess(Label label)
     {
         // The Back label is never added to dicts. It has to be handled before the lookup, or the
         // indexer below would throw.

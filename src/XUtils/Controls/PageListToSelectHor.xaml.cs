@@ -38,7 +38,7 @@ public partial class PageListToSelectHor : ContentPage {
     UpdateGUI();
   }
 
-  private async void ControlOnTaped(object sender, TappedEventArgs e) {
+  private async void ControlOnTapped(object sender, TappedEventArgs e) {
     var action = ((Microsoft.Maui.Controls.ImageButton)sender).ClassId;
     if (this.OnPageControlAction != null) {
       await this.OnPageControlAction(action);

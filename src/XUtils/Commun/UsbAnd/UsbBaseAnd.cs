@@ -77,14 +77,14 @@ internal class UsbBaseAnd {
         //od usera se získá povolení k záápisu usb HIDu
         //https://stackoverflow.com/questions/58622622/how-to-request-permission-for-usb-in-xamarin-android-without-checking-platformv2
         connected = false;
-        // Starts at 0 with a maximum of 1; Connect2 releases it once per permission reply.
+        // Starts at 0 with a maximum of 1; ConnectPermissionDone releases it once per permission reply.
         signalConnectDone = new SemaphoreSlim(0, 1);
         var permissionIntent = PendingIntent.GetBroadcast(Android.App.Application.Context, 0, new Intent(ACTION_USB_MY_PERMISSION), 0);
         var filter = new IntentFilter(ACTION_USB_MY_PERMISSION);
         Android.App.Application.Context.RegisterReceiver(receiver, filter);
         manager.RequestPermission(device, permissionIntent);
 
-        //tady to počká, takto probuzeno z BroadcastReceiveru, resp. z Connect2
+        //tady to počká, takto probuzeno z BroadcastReceiveru, resp. z ConnectPermissionDone
         if (await signalConnectDone.WaitAsync(TimeSpan.FromSeconds(30)) == false) done = CommunConsts.EnDone.AppErr;
         // A timeout or a refused or failed open both give AppErr.
         if (connected == false) done = CommunConsts.EnDone.AppErr;
@@ -102,9 +102,9 @@ internal class UsbBaseAnd {
             if (UsbBaseAnd.ACTION_USB_MY_PERMISSION.Equals(action)) {
                 UsbDevice? device = (UsbDevice?)intent.GetParcelableExtra(UsbManager.ExtraDevice);
                 if (intent.GetBooleanExtra(UsbManager.ExtraPermissionGranted, false) && device != null) {
-                    Connect2(true);
+                    ConnectPermissionDone(true);
                 } else {
-                    Connect2(false);
+                    ConnectPermissionDone(false);
                 }
             }
         }
@@ -114,7 +114,7 @@ internal class UsbBaseAnd {
     /// Opens the device chosen in Connect, not the one from the intent. It releases the semaphore
     /// whether or not the open succeeded, so Connect stops waiting.
     /// </summary>
-    public static void Connect2(bool done) {
+    public static void ConnectPermissionDone(bool done) {
         if (done == true && manager!.HasPermission(device)) {
             connection = manager.OpenDevice(device);
             if (connection != null) connected = true;
